@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Demo Information panel script.
+/// </summary>
+
+public class SampleInfo : MonoBehaviour
+{
+	void OnGUI ()
+	{
+		// Immediate mode GUI, redrawn every OnGUI call.
+		GUILayout.Label("iTween can spin, shake, punch, move, handle audio, fade color and transparency " + 
+						"\nand much more with each task needing only one line of code.");	
+		
+		GUILayout.BeginHorizontal();
+		GUILayout.Label("iTween works with C#, JavaScript and Boo. For full documentation and examples visit:");
+		// Opens the page in the external browser when clicked.
+		if(GUILayout.Button("http://itween.pixelplacement.com"))
+			Application.OpenURL("http://itween.pixelplacement.com");
+		GUILayout.EndHorizontal();
+	}
+}
