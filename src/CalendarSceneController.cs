@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Linq;
-using GameDefine;
+using static GameDefine;
 using JsonDeserialization;
 
 public class CalendarSceneController : SceneController
@@ -266,7 +266,7 @@ public class CalendarSceneController : SceneController
                         //セーブデータ処理
                         Results _results = new Results();
                         _results.core = new Core();
-                        _results.core.status = Const.ERROR_STATUS.APP_ERROR;
+                        _results.core.status = ERROR_CODE_SAVE_DATA;
                         _results.errors = new Error();
                         _results.errors.messages = new List<string>()
                         {
@@ -278,7 +278,7 @@ public class CalendarSceneController : SceneController
                         {
                         GameTextsAssetManager.getText("error_modal_message_savedata")
                         };
-                        ErrorModalManager.show(error, Const.ERROR_STATUS.APP_ERROR, () =>
+                        ErrorModalManager.show(error, ERROR_CODE_SAVE_DATA, () =>
                         {
                             return;
                         }, ErrorModalManager.ErrorType.UNEXPECTED);
@@ -494,7 +494,7 @@ public class CalendarSceneController : SceneController
                             {
                                 GameTextsAssetManager.getText("error_modal_message_savedata")
                             };
-                                ErrorModalManager.show(error, Const.ERROR_STATUS.APP_ERROR, null, ErrorModalManager.ErrorType.UNEXPECTED);
+                                ErrorModalManager.show(error, ERROR_CODE_SAVE_DATA, null, ErrorModalManager.ErrorType.UNEXPECTED);
                             });
                         },
                         () =>
@@ -504,7 +504,7 @@ public class CalendarSceneController : SceneController
                             error.messages = new List<string>() {
                             GameTextsAssetManager.getText("error_modal_message_savedata")
                         };
-                            ErrorModalManager.show(error, Const.ERROR_STATUS.APP_ERROR, null, ErrorModalManager.ErrorType.UNEXPECTED);
+                            ErrorModalManager.show(error, ERROR_CODE_SAVE_DATA, null, ErrorModalManager.ErrorType.UNEXPECTED);
                         }
                     );
                     }
@@ -555,7 +555,7 @@ public class CalendarSceneController : SceneController
                                 {
                                 GameTextsAssetManager.getText("error_modal_message_savedata")
                                 };
-                                ErrorModalManager.show(error, Const.ERROR_STATUS.APP_ERROR, null, ErrorModalManager.ErrorType.UNEXPECTED);
+                                ErrorModalManager.show(error, ERROR_CODE_SAVE_DATA, null, ErrorModalManager.ErrorType.UNEXPECTED);
                             });
                         },
                         () =>
@@ -566,7 +566,7 @@ public class CalendarSceneController : SceneController
                             {
                             GameTextsAssetManager.getText("error_modal_message_savedata")
                             };
-                            ErrorModalManager.show(error, Const.ERROR_STATUS.APP_ERROR, null, ErrorModalManager.ErrorType.UNEXPECTED);
+                            ErrorModalManager.show(error, ERROR_CODE_SAVE_DATA, null, ErrorModalManager.ErrorType.UNEXPECTED);
                         }
                     );
 
@@ -759,7 +759,7 @@ public class CalendarSceneController : SceneController
                 ApiAccessor.request("stampbonus", _params1, (Results result) =>
                 {
                     int apiStatusCode = result.core.status;
-                    if (apiStatusCode == Const.ERROR_STATUS.MAINTENANCE_ERROR)
+                    if (apiStatusCode == API_STATUS_CODE_MAINTENANCE_PC)
                     {
                         _rewardView.changeView(Scenes.Calendar.RewardView.View.MAINTENANCE);
                     }
@@ -777,7 +777,7 @@ public class CalendarSceneController : SceneController
                 }, (Results results) =>
                 {
                     int apiStatusCode = results.core.status;
-                    if (apiStatusCode == Const.ERROR_STATUS.MAINTENANCE_ERROR)
+                    if (apiStatusCode == API_STATUS_CODE_MAINTENANCE_PC)
                     {
                         _rewardView.changeView(Scenes.Calendar.RewardView.View.MAINTENANCE);
                     }
@@ -808,7 +808,7 @@ public class CalendarSceneController : SceneController
             ApiAccessor.request("warehouseitems", _params, (Results result) =>
             {
                 int apiStatusCode = result.core.status;
-                if (apiStatusCode == Const.ERROR_STATUS.MAINTENANCE_ERROR)
+                if (apiStatusCode == API_STATUS_CODE_MAINTENANCE_PC)
                 {
                     _storeHouseView.changeView(Scenes.Calendar.StoreHouseView.View.MAINTENANCE);
                 }
@@ -822,7 +822,7 @@ public class CalendarSceneController : SceneController
             }, (Results results) =>
             {
                 int apiStatusCode = results.core.status;
-                if (apiStatusCode == Const.ERROR_STATUS.MAINTENANCE_ERROR)
+                if (apiStatusCode == API_STATUS_CODE_MAINTENANCE_PC)
                 {
                     _storeHouseView.changeView(Scenes.Calendar.StoreHouseView.View.MAINTENANCE);
                 }

@@ -163,7 +163,7 @@ public class DebugManager : MonoBehaviour
 	{
 		DebugManager.DebugData data = new DebugManager.DebugData();
 		data.apiHost = host;
-		SaveDataManager.save<DebugManager.DebugData>(data, DebugManager.dataFileName, ()=>{
+		SaveDataManager.save(data, DebugManager.dataFileName, ()=>{
 			if(onDone != null){
 				onDone();
 			} 

@@ -22,7 +22,7 @@ public class ErrorModalManager : ModalManager
     /// <summary>
     /// errors must not be null, since its messages are read for every type.
     /// </summary>
-    public static void show(JsonDeserialization.Error errors, int code, UnityAction retryAction, ErrorType type)
+    public static void show(JsonDeserialization.Error errors, int code, UnityAction retryAction = null, ErrorType type = ErrorType.API)
     {
         ErrorModalManager errorModal = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/ErrorModalCanvas"))).AddComponent<ErrorModalManager>();
         errorModal.transform.SetAsLastSibling();

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using System;
 using Scenes.GreatMan;
 using SaveData;
-using Simulation;
 using JsonDeserialization;
 
 public class GreatManSceneController : SceneController

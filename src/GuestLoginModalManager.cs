@@ -24,7 +24,7 @@ public class GuestLoginModalManager : ModalManager
 	/// <summary>
 	/// Index 0 shows the guide and index 1 the confirmation; other values open an empty modal.
 	/// </summary>
-	public override void openModal (int index)
+	public override void openModal (int index = 0)
 	{
 		modal = Modal.create(targetCanvas);
 		switch(index){

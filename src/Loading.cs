@@ -1,4 +1,3 @@
-using Extensions;
 
 using System;
 using System.Collections;
@@ -187,7 +186,7 @@ public class Loading : MonoBehaviour {
 	/// <summary>
 	/// Does nothing when no loading screen is showing, and onComplete is then never called.
 	/// </summary>
-	public static void hide(UnityAction onComplete){
+	public static void hide(UnityAction onComplete = null){
 		if(_instance == null){
 			return;
 		}

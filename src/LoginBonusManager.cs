@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using API;
 using SaveData;
 using System;
 using UnityEngine.Events;

@@ -226,7 +226,7 @@ public class Modal : MonoBehaviour {
 	/// <summary>
 	/// Buttons must be added before this call, because the layout is measured on the next frame.
 	/// </summary>
-	public void open(bool enableCloseBtn) {
+	public void open(bool enableCloseBtn = true) {
 		SoundEffectManager.play(GameDefine.SE_FILE_NAME.open);
 		StartCoroutine(updateLayout());
 		if ( !enableCloseBtn ) _closeButton.gameObject.SetActive(false);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using SimpleJSON;
 
 public class NotificationRegister : MonoBehaviour {
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using JsonDeserialization;
-using JsonDeserialization.StoryInfo;
-using TitanEncryption;
 
 public class RewardModal : MonoBehaviour
 {

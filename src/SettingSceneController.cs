@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using GameTable;
 
 /// <summary>
 /// Settings screen: three volume sliders saved to local "settings", three server-backed

@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 
-using GameTable;
 
 /// <summary>
 /// Splash screen: logo animation and four loading tasks run at once; the Title scene loads only
@@ -267,7 +266,7 @@ public class SplashSceneController : SceneController {
 			}else{
 				userData = (SaveData.UserData)obj;
 				
-				int userCode = userData.code;
+				string userCode = userData.code;
 				
 				//codeをグローバルに設定しておく
 				GameManager.gameManager.code = userCode;

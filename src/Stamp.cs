@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using JsonDeserialization;
-using JsonDeserialization.StoryInfo;
 
 
 public class Stamp : MonoBehaviour

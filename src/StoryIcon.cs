@@ -5,11 +5,8 @@ using UnityEngine.EventSystems;
 
 
 using JsonDeserialization;
-using JsonDeserialization.StoryInfo;
 
-using TitanEncryption;
 
-using LocalUserData;
 
 
 

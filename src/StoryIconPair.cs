@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using JsonDeserialization;
-using JsonDeserialization.StoryInfo;
 
 public class StoryIconPair : MonoBehaviour {
 

@@ -22,7 +22,7 @@ public class TermsAndPolicyModalManager : ModalManager {
 		this.args = args;
 	}
 
-	public override void openModal(int index) {
+	public override void openModal(int index = 0) {
 		modal = Modal.create(targetCanvas);
 		
 		Debug.Log(getArg("guest"));

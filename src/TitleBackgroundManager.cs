@@ -10,9 +10,7 @@ using UnityEngine.UI;
 
 using JsonDeserialization;
 
-using TitanEncryption;
 
-using LocalUserData;
 
 /// <summary>
 /// Loads the title background sprite from an asset bundle at host + file and keeps it in a static

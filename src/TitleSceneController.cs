@@ -87,7 +87,7 @@ public class TitleSceneController : SceneController
 		bool isDoneInitActions = false;
 		GreatManActionManager actionManager = GreatManActionManager.create();
 		GreatManActionManager.Situation[] array = new GreatManActionManager.Situation[]{
-			GreatManActionManager.Situation.TITLE
+			GreatManActionManager.Situation.title
 		};
 		actionManager.initActions(array, () => { isDoneInitActions = true; });		
 		// Waits at most one frame, so the callback may not have run before the buttons appear.

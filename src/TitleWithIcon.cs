@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using JsonDeserialization;
-using JsonDeserialization.StoryInfo;
 
 public class TitleWithIcon : MonoBehaviour {
 

@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
 using JsonDeserialization;
-using GameDefine;
+using static GameDefine;
 
 using Color = GameDefine.Color;
 

@@ -10,7 +10,7 @@ public class TutorialModal : MonoBehaviour {
 	/// Shows a tutorial only the first time; guests track this in local save data and registered
 	/// users through the server. onDone runs whether or not the tutorial is shown.
 	/// </summary>
-	public static void showFirst( Canvas canvas, GameDefine.TUTORIAL_CATEGORY category, UnityAction onDone ) {
+	public static void showFirst( Canvas canvas, GameDefine.TUTORIAL_CATEGORY category, UnityAction onDone = null ) {
 		// ゲストの場合
 		if(GameManager.gameManager.loginType == GameDefine.LOGIN_TYPE.GUEST) {
 			SaveData.SaveDataManager.load<SaveData.Guest>( 

@@ -22,7 +22,7 @@ public class WebView : WebViewObject {
 	private Canvas _canvas;
 	public Canvas canvas { set { _canvas = value; } }
 
-    public static WebView open(string url, string title, Canvas targetCanvas, UnityAction onClose, UnityAction<string> onCall) {
+    public static WebView open(string url, string title, Canvas targetCanvas, UnityAction onClose = null, UnityAction<string> onCall = null) {
 
         if (_instance == null) {
             _instance = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/WebView"))).GetComponent<WebView>();

@@ -1,0 +1,9 @@
+using System;
+
+namespace Obsadex
+{
+	public static class KcTimeUtil
+	{
+		public static long stfGetNowMS() { return DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond; }
+	} // class KcTimeUtil
+} // namespace Obsadex

@@ -1,0 +1,61 @@
+using System.IO;
+using Obsadex;
+using SaveData;
+using UnityEngine;
+using Xunit;
+
+public class BuildTests
+{
+    [Fact]
+    public void SaveDataManagerWritesAndReadsBackUserData()
+    {
+        using (new World())
+        {
+            UserData data = new UserData { code = "C1", api_code = "A1" };
+            data.obtained_extra_bonus_ids = new System.Collections.Generic.List<int> { 3 };
+            bool saved = false;
+            SaveDataManager.save(data, "user_data", () => saved = true, () => { });
+            Assert.True(saved);
+
+            UserData read = null;
+            SaveDataManager.load<UserData>("user_data", obj => read = (UserData)obj, () => { });
+            Assert.Equal("C1", read.code);
+            Assert.Equal(new[] { 3 }, read.obtained_extra_bonus_ids);
+            // As in the engine, a nested serializable object is never null after loading.
+            Assert.NotNull(read.last_obtained_bonus);
+        }
+    }
+
+    [Fact]
+    public void SceneLoadedByNameRunsItsControllerAwakeAndStart()
+    {
+        using (new World())
+        {
+            Host.Boot(null);
+            Runtime.Frame();
+            Assert.Equal("Splash", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Runtime.Frame();
+            Assert.True(World.Logged("デバイストークン再取得"));
+        }
+    }
+
+    [Fact]
+    public void KcSaveLoadUtilRoundTripsAndRefusesATamperedFile()
+    {
+        using (World world = new World())
+        {
+            string dir = Application.persistentDataPath + "/";
+            byte[] key = { 1, 2, 3 };
+            Assert.True(KcSaveLoadUtil.stfSave(dir, "kc.bin", new int[] { 7, 8, 9 }, key));
+            int[] back = null;
+            Assert.True(KcSaveLoadUtil.stfLoad(ref back, dir, "kc.bin", key));
+            Assert.Equal(new[] { 7, 8, 9 }, back);
+
+            byte[] bytes = File.ReadAllBytes(dir + "kc.bin");
+            bytes[bytes.Length - 1] ^= 0xFF;
+            File.WriteAllBytes(dir + "kc.bin", bytes);
+            Assert.False(KcSaveLoadUtil.stfLoad(ref back, dir, "kc.bin", key));
+            Assert.False(KcSaveLoadUtil.stfLoad(ref back, dir, "kc.bin", new byte[] { 9 }));
+        }
+    }
+}
