@@ -90,8 +90,8 @@ public class TitleSceneController : SceneController
 			GreatManActionManager.Situation.title
 		};
 		actionManager.initActions(array, () => { isDoneInitActions = true; });		
-		// Waits at most one frame, so the callback may not have run before the buttons appear.
-		if(!isDoneInitActions) { yield return null; }
+		// Waits until the title actions and their voices are ready, so the voice below can play.
+		while(!isDoneInitActions) { yield return null; }
 		yield return null;
 		
 		

@@ -14,14 +14,44 @@ public sealed class World : IDisposable
     {
         Runtime.Reset();
         persistent = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        Settings.persistentDataPath = Path.Combine(persistent, "persistent");
-        Settings.temporaryCachePath = Path.Combine(persistent, "cache");
-        Settings.platform = RuntimePlatform.LinuxPlayer;
-        Settings.reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        StandInSettings.persistentDataPath = Path.Combine(persistent, "persistent");
+        StandInSettings.temporaryCachePath = Path.Combine(persistent, "cache");
+        StandInSettings.platform = RuntimePlatform.LinuxPlayer;
+        StandInSettings.reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         DebugManager.debugApiHost = string.Empty;
         Application.targetFrameRate = -1;
+        // Scaled time (waits, tweens) runs faster than real time, so that boots take a second or two.
+        Time.timeScale = 4f;
         lock (Debug.lines) Debug.lines.Clear();
+        AudioSource.played.Clear();
     }
+
+    /// <summary>Starts the game as the start does and runs it until Title shows its login buttons.</summary>
+    public static void BootToTitle()
+    {
+        Host.Boot(null);
+        Assert.True(Host.RunUntil(() => Scene == "Title" && Active("Canvas/LoginBtns"), 30), "Title was not reached");
+    }
+
+    public static string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+    public static bool Active(string path)
+    {
+        GameObject go = Host.Find(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    public static string Text(string path)
+    {
+        return Host.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    public static void Click(string path)
+    {
+        Assert.True(Host.Click(Host.Find(path)), "nothing to click at " + path);
+    }
+
+    public static void Run(float seconds) { Host.RunFor(seconds); }
 
     public void Dispose()
     {

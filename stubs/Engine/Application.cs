@@ -10,7 +10,7 @@ namespace UnityEngine
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     /// <summary>The stand-in's settings: what a device or the editor would provide.</summary>
-    public static class Settings
+    public static class StandInSettings
     {
         public static string dataPath = findAssets();
         public static string persistentDataPath = pathSetting("GAME_PERSISTENT_DATA_PATH", "persistent");
@@ -42,13 +42,13 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string dataPath { get { return Settings.dataPath; } }
-        public static string persistentDataPath { get { Directory.CreateDirectory(Settings.persistentDataPath); return Settings.persistentDataPath; } }
-        public static string temporaryCachePath { get { Directory.CreateDirectory(Settings.temporaryCachePath); return Settings.temporaryCachePath; } }
-        public static RuntimePlatform platform { get { return Settings.platform; } }
+        public static string dataPath { get { return StandInSettings.dataPath; } }
+        public static string persistentDataPath { get { Directory.CreateDirectory(StandInSettings.persistentDataPath); return StandInSettings.persistentDataPath; } }
+        public static string temporaryCachePath { get { Directory.CreateDirectory(StandInSettings.temporaryCachePath); return StandInSettings.temporaryCachePath; } }
+        public static RuntimePlatform platform { get { return StandInSettings.platform; } }
         public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor; } }
         public static bool isPlaying { get { return true; } }
-        public static NetworkReachability internetReachability { get { return Settings.reachability; } }
+        public static NetworkReachability internetReachability { get { return StandInSettings.reachability; } }
         public static int targetFrameRate = -1;
 
         public static void OpenURL(string url) { Debug.Log("[OpenURL] " + url); }
@@ -101,11 +101,11 @@ namespace UnityEngine
         public float longitude;
     }
 
-    /// <summary>A device stand-in: it reports the position of Settings.location once started.</summary>
+    /// <summary>A device stand-in: it reports the position of StandInSettings.location once started.</summary>
     public class LocationService
     {
         LocationServiceStatus _status = LocationServiceStatus.Stopped;
-        public bool isEnabledByUser { get { return !string.IsNullOrEmpty(Settings.location); } }
+        public bool isEnabledByUser { get { return !string.IsNullOrEmpty(StandInSettings.location); } }
         public LocationServiceStatus status { get { return _status; } }
         public void Start()
         {
@@ -119,7 +119,7 @@ namespace UnityEngine
             {
                 LocationInfo info = new LocationInfo();
                 if (_status != LocationServiceStatus.Running) return info;
-                string[] parts = Settings.location.Split(',');
+                string[] parts = StandInSettings.location.Split(',');
                 info.latitude = float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
                 info.longitude = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
                 return info;

@@ -105,7 +105,8 @@ namespace UnityEngine
             }
             else if (lastFrameStart >= 0) Thread.Sleep(1);
             now = clock.Elapsed.TotalSeconds;
-            Time.deltaTime = lastFrameStart < 0 ? 0f : (float)Math.Min(now - lastFrameStart, 0.333);
+            Time.unscaledDeltaTime = lastFrameStart < 0 ? 0f : (float)Math.Min(now - lastFrameStart, 0.333);
+            Time.deltaTime = Time.unscaledDeltaTime * Time.timeScale;
             lastFrameStart = now;
             Time.time += Time.deltaTime;
             Time.frameCount++;
@@ -420,6 +421,9 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        /// <summary>Scaled time runs this many times as fast as real time (1 by default).</summary>
+        public static float timeScale = 1f;
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeSinceLevelLoad { get { return time - SceneManagement.SceneManager.loadTime; } }
