@@ -53,6 +53,28 @@ public sealed class World : IDisposable
 
     public static void Run(float seconds) { Host.RunFor(seconds); }
 
+    public static bool RunUntil(System.Func<bool> condition) { return Host.RunUntil(condition, 20); }
+
+    /// <summary>Sets what a login sets, as Title does, and loads the scene.</summary>
+    public static void Enter(GameDefine.LOGIN_TYPE type, string scene)
+    {
+        GameManager.gameManager.loginType = type;
+        UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+        Assert.True(RunUntil(() => Scene == scene), scene + " was not loaded");
+    }
+
+    public static T Load<T>(string file) where T : class
+    {
+        T data = null;
+        SaveData.SaveDataManager.load<T>(file, obj => data = (T)obj, () => { });
+        return data;
+    }
+
+    public static void Save(object data, string file)
+    {
+        SaveData.SaveDataManager.save(data, file, () => { }, () => { });
+    }
+
     public void Dispose()
     {
         Runtime.Reset();

@@ -2,6 +2,8 @@
 // press to the first handler up an object's parents, as the event system does (see Pointer).
 namespace UnityEngine.EventSystems
 {
+    public abstract class UIBehaviour : MonoBehaviour { }
+
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }

@@ -30,7 +30,7 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : Behaviour
+    public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
@@ -73,7 +73,7 @@ namespace UnityEngine.UI
         public float colorMultiplier, fadeDuration;
     }
 
-    public class Selectable : Behaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
         public bool interactable = true;
         public ColorBlock colors;
@@ -92,7 +92,7 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
     }
 
-    public class ToggleGroup : Behaviour
+    public class ToggleGroup : UIBehaviour
     {
         public bool allowSwitchOff;
     }
@@ -144,7 +144,7 @@ namespace UnityEngine.UI
         public float value;
     }
 
-    public class ScrollRect : Behaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
@@ -178,13 +178,13 @@ namespace UnityEngine.UI
         }
     }
 
-    public class LayoutElement : Behaviour
+    public class LayoutElement : UIBehaviour
     {
         public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
         public bool ignoreLayout;
     }
 
-    public abstract class LayoutGroup : Behaviour
+    public abstract class LayoutGroup : UIBehaviour
     {
         public RectOffset padding = new RectOffset();
         public TextAnchor childAlignment;
@@ -236,9 +236,9 @@ namespace UnityEngine.UI
         public int constraintCount = 2;
     }
 
-    public class ContentSizeFitter : Behaviour { }
+    public class ContentSizeFitter : UIBehaviour { }
 
-    public class CanvasScaler : Behaviour
+    public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
         public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
