@@ -327,6 +327,8 @@ public class CalendarSceneController : SceneController
             updateCalendar(-1);
         };
 
+        _calendarManager.onTap = onTapCalendar;
+
         checkAndSetCalendarLimit();
 
         //現在月へ戻る
@@ -709,9 +711,6 @@ public class CalendarSceneController : SceneController
     }
 
 
-    /// <summary>
-    /// This handler is not registered anywhere in this file.
-    /// </summary>
     private void onTapCalendar(GameObject obj)
     {
         Debug.Log(obj.name);

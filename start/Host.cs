@@ -7,9 +7,10 @@ using UnityEngine.SceneManagement;
 public static class Host
 {
     /// <summary>Creates the GameManager object (the first scene held it), sets the API host when one is
-    /// given, and loads "Splash".</summary>
+    /// given, and loads "Splash". Each scene gets what its data held (SceneData).</summary>
     public static void Boot(string apiHost)
     {
+        SceneData.Register();
         new GameObject("GameManager").AddComponent<GameManager>();
         if (!string.IsNullOrEmpty(apiHost))
         {

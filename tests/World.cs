@@ -18,12 +18,14 @@ public sealed class World : IDisposable
         StandInSettings.temporaryCachePath = Path.Combine(persistent, "cache");
         StandInSettings.platform = RuntimePlatform.LinuxPlayer;
         StandInSettings.reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        DebugManager.debugApiHost = string.Empty;
+        // Nothing answers here: the game's own API host is never called from tests.
+        DebugManager.debugApiHost = "http://127.0.0.1:1/sp/v1/";
         Application.targetFrameRate = -1;
         // Scaled time (waits, tweens) runs faster than real time, so that boots take a second or two.
         Time.timeScale = 4f;
         lock (Debug.lines) Debug.lines.Clear();
         AudioSource.played.Clear();
+        SocialConnector.lastText = SocialConnector.lastUrl = SocialConnector.lastImagePath = null;
     }
 
     /// <summary>Starts the game as the start does and runs it until Title shows its login buttons.</summary>
@@ -54,6 +56,17 @@ public sealed class World : IDisposable
     public static void Run(float seconds) { Host.RunFor(seconds); }
 
     public static bool RunUntil(System.Func<bool> condition) { return Host.RunUntil(condition, 20); }
+
+    /// <summary>Taps until the condition holds, as a player reads a story through.</summary>
+    public static bool TapUntil(System.Func<bool> condition)
+    {
+        for (int i = 0; i < 100 && !condition(); i++)
+        {
+            Host.Tap();
+            Host.RunFor(0.25f);
+        }
+        return condition();
+    }
 
     /// <summary>Sets what a login sets, as Title does, and loads the scene.</summary>
     public static void Enter(GameDefine.LOGIN_TYPE type, string scene)

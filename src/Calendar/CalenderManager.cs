@@ -99,6 +99,17 @@ namespace Calendar
                     }
                 }
             };
+            _touchEventManagr.onTap = (GameObject obj) =>
+            {
+                if (!_isTouchEnabled)
+                {
+                    return;
+                }
+                if (_onTap != null)
+                {
+                    _onTap(obj);
+                }
+            };
         }
 
         /// <summary>

@@ -233,7 +233,7 @@ namespace Pelnorix
 
                     // The source is enumerated while the copy is written, so changing dicRes
                     // inside this loop does not invalidate the enumerator.
-                    dicRes[ oPair.Key ] = prvReplaceFromArgv( (CmdPack.FMT_CMD_OPT_TYPE)(uint)(dicRes[sTypeKey]), oPair.Value as string, i_vArg );
+                    dicRes[ oPair.Key ] = prvReplaceFromArgv( (CmdPack.FMT_CMD_OPT_TYPE)(uint)((long)dicRes[sTypeKey]), oPair.Value as string, i_vArg );
 
                 }
             } else {
@@ -798,7 +798,7 @@ namespace Pelnorix
                 MmLogUtil.stfDebugLog( "XXX Error. CHARA_Z 必須パラメータが未定義 name is null." );
             } else {
                 if (null != dicOption[ "zindex" ]) {
-                    fZIndex = (float)dicOption[ "zindex" ];
+                    fZIndex = (long)dicOption[ "zindex" ];
                 }
 
                 ViewCharacter_base             oViewCharacter = m_RunningWork.GetViewCharacterMan().GetFenvaVioViewCharacter( sName );

@@ -193,9 +193,17 @@ namespace UnityEngine
                 yield return tex;
                 yield return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
             }
-            else if (ext == ".wav" || ext == ".ogg") yield return new AudioClip { name = name };
+            else if (ext == ".wav" || ext == ".ogg") yield return new AudioClip { name = name, length = wavLength(File.ReadAllBytes(file)) };
             else if (ext == ".prefab") yield return new GameObject(name, true, true);
             else yield return new TextAsset(name, File.ReadAllBytes(file));
+        }
+
+        /// <summary>A WAV file's length in seconds (data size over byte rate); 0 for anything else.</summary>
+        static float wavLength(byte[] d)
+        {
+            if (d.Length < 44 || d[0] != 'R' || d[8] != 'W') return 0f;
+            int byteRate = BitConverter.ToInt32(d, 28);
+            return byteRate > 0 ? BitConverter.ToInt32(d, 40) / (float)byteRate : 0f;
         }
 
         public Object mainAsset { get { return assets.Count > 0 ? assets[0] : null; } }

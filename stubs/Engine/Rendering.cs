@@ -85,8 +85,10 @@ namespace UnityEngine
         public bool loop;
         public float time;
         bool _playing;
-        public bool isPlaying { get { return _playing; } }
-        public void Play() { _playing = clip != null; if (clip != null) played.Add(clip.name); }
+        float _started;
+        /// <summary>Playing until the clip's length has passed (a looping clip until it is stopped).</summary>
+        public bool isPlaying { get { return _playing && (loop || Time.time - _started < clip.length); } }
+        public void Play() { _playing = clip != null; _started = Time.time; if (clip != null) played.Add(clip.name); }
         public void Stop() { _playing = false; time = 0; }
         public void Pause() { _playing = false; }
         public void PlayOneShot(AudioClip c) { if (c != null) played.Add(c.name); }

@@ -22,6 +22,10 @@ namespace UnityEngine.SceneManagement
         static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
         internal static float loadTime;
 
+        /// <summary>Stand-in for the scenes' data: called with each new scene's root before its controller
+        /// is added, for the host to add what the scene held and the code does not find by path.</summary>
+        public static Action<string, GameObject> sceneContent;
+
         public static Scene GetActiveScene() { return new Scene { name = active }; }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
@@ -87,6 +91,7 @@ namespace UnityEngine.SceneManagement
             GameObject root = new GameObject(name, true, false);
             root.scene = name;
             roots[name] = root;
+            if (sceneContent != null) sceneContent(name, root);
             Type controller = findType(name + "SceneController");
             if (controller != null) root.AddComponent(controller);
         }
