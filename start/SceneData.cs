@@ -17,7 +17,13 @@ public static class SceneData
 
     static void Add(string scene, GameObject root)
     {
-        if (System.Array.IndexOf(menuIds, scene) >= 0)
+        if (System.Array.IndexOf(menuIds, scene) < 0)
+        {
+            // A scene without the main menu: SceneController looks for its optional Canvas/MainMenu,
+            // which a placeholder would make; an inactive one stands for none, as it never wakes.
+            root.transform.Find("Canvas/MainMenu").gameObject.SetActive(false);
+        }
+        else
         {
             Transform menu = root.transform.Find("Canvas/MainMenu");
             foreach (string id in menuIds)

@@ -37,6 +37,18 @@ public sealed class World : IDisposable
 
     public static string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
 
+    /// <summary>The active scene's controller.</summary>
+    public static T Controller<T>() where T : Component
+    {
+        return UnityEngine.SceneManagement.SceneManager.GetRoot(Scene).GetComponent<T>();
+    }
+
+    /// <summary>Calls a method of the scene's code that its buttons or plug-ins would call.</summary>
+    public static object Call(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).Invoke(target, args);
+    }
+
     public static bool Active(string path)
     {
         GameObject go = Host.Find(path);

@@ -158,18 +158,19 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            T found = findInChildren<T>(_transform, includeInactive);
+            T found = findInChildren<T>(_transform, true, includeInactive);
             if (found == null && placeholder && !typeof(T).IsAbstract && !typeof(T).IsInterface)
                 found = (T)(object)AddComponent(typeof(T));
             return found;
         }
-        static T findInChildren<T>(Transform t, bool includeInactive)
+        /// <summary>The object itself is searched whatever its state; its children only when active (or asked).</summary>
+        static T findInChildren<T>(Transform t, bool self, bool includeInactive)
         {
-            if (!includeInactive && !t.gameObject.activeInHierarchy && !t.gameObject.asset) return default(T);
+            if (!self && !includeInactive && !t.gameObject.active) return default(T);
             foreach (Component c in t.gameObject.components) if (c is T && !c.destroyed) return (T)(object)c;
             foreach (Transform child in t.childList.ToArray())
             {
-                T r = findInChildren<T>(child, includeInactive);
+                T r = findInChildren<T>(child, false, includeInactive);
                 if (r != null) return r;
             }
             return default(T);
