@@ -146,8 +146,7 @@ public class DebugManager : MonoBehaviour
 		modal.addButton("設定する", ()=>{
 			modal.onCompleteClose.Add(()=>{
 				saveDebugApiHost(textField.text, ()=>{
-					// Assigns the host passed into this method, not the newly entered text.
-					debugApiHost = host;
+					debugApiHost = textField.text;
 					InertFilter.hide();
 					SceneManager.LoadScene("Splash");
 				});
@@ -278,9 +277,7 @@ public class DebugManager : MonoBehaviour
         GameManager.gameManager.apiCode = string.Empty;
         GameManager.gameManager.code = string.Empty;
 
-        // Component.name is the GameObject's name, not the userName property, so this renames the
-        // object.
-        GameManager.gameManager.name = string.Empty;
+        GameManager.gameManager.userName = string.Empty;
         GameManager.assetBundleHost = string.Empty;
 
         string tempDir = Application.temporaryCachePath;

@@ -35,6 +35,16 @@ public static class SceneData
                 Set(button.AddComponent<MainMenuButton>(), "_id", id);
             }
         }
+        if (scene == "Setting")
+        {
+            foreach (string push in new[] { "PushAnnounce", "PushOnApply", "PushOnApproved" })
+            {
+                Transform pair = root.transform.Find("Canvas/Content/" + push);
+                ToggleGroup group = pair.GetComponent<ToggleGroup>();
+                pair.Find("OffButton").GetComponent<Toggle>().group = group;
+                pair.Find("OnButton").GetComponent<Toggle>().group = group;
+            }
+        }
         if (scene == "Calendar")
         {
             Transform mainView = root.transform.Find("Canvas/MainView");

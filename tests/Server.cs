@@ -21,6 +21,8 @@ public sealed class Server : IDisposable
         DebugManager.debugApiHost = server.apiHost;
     }
 
+    public string ApiHost { get { return server.apiHost; } }
+
     /// <summary>Writes (or replaces) the answer to sp/v1/PATH.</summary>
     public void Answer(string path, string json)
     {

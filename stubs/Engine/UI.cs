@@ -104,16 +104,19 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
         public ToggleGroup group;
         bool _isOn;
+        /// <summary>In a group, turning one on turns the others off, and the last one on stays on unless the
+        /// group allows switching off.</summary>
         public bool isOn
         {
             get { return _isOn; }
             set
             {
                 if (_isOn == value) return;
+                Toggle[] others = group == null ? new Toggle[0] : System.Array.FindAll(
+                    group.transform.root.gameObject.GetComponentsInChildren<Toggle>(true), t => t != this && t.group == group);
+                if (!value && group != null && !group.allowSwitchOff && !System.Array.Exists(others, t => t.isOn)) return;
                 _isOn = value;
-                if (value && group != null)
-                    foreach (Toggle t in group.transform.root.gameObject.GetComponentsInChildren<Toggle>(true))
-                        if (t != this && t.group == group && t.isOn) t.isOn = false;
+                if (value) foreach (Toggle t in others) t.isOn = false;
                 onValueChanged.Invoke(value);
             }
         }
