@@ -20,16 +20,19 @@ public class MemberScenesTests
         World.Run(1f);
     }
 
+    static void EnterGreatMan()
+    {
+        MemberTests.SignedIn("GreatMan");
+        Assert.True(World.RunUntil(() => World.Active("Canvas/DefaultModeUI")));
+    }
+
     [Fact]
     public void MemberChangesTheFavouriteGreatManByTheArrowsAndDecide()
     {
         using (World world = new World())
         using (Server server = new Server(world))
         {
-            World.BootToTitle();
-            GameManager.gameManager.favorite_greatman_id = 2;
-            MemberTests.SignedIn("GreatMan");
-            Assert.True(World.RunUntil(() => World.Active("Canvas/DefaultModeUI")));
+            EnterGreatMan();
             Assert.Equal("2", server.Form("user/add_tutorial")["category"]);
             CloseTutorial();
 
@@ -54,10 +57,7 @@ public class MemberScenesTests
         using (World world = new World())
         using (Server server = new Server(world))
         {
-            World.BootToTitle();
-            GameManager.gameManager.favorite_greatman_id = 2;
-            MemberTests.SignedIn("GreatMan");
-            Assert.True(World.RunUntil(() => World.Active("Canvas/DefaultModeUI")));
+            EnterGreatMan();
             CloseTutorial();
 
             World.Click("Canvas/DefaultModeUI/GreatManNamePanel/ShowStoriesButton");
@@ -217,9 +217,7 @@ public class MemberScenesTests
         using (World world = new World())
         using (Server server = new Server(world))
         {
-            World.BootToTitle();
-            GameManager.gameManager.sceneArgs = new Dictionary<string, string> { { "onLogin", "true" }, { "loginDate", "2026/12/14 09:00:00" } };
-            MemberTests.SignedIn("Announce");
+            MemberTests.SignedIn("Announce", args: new Dictionary<string, string> { { "onLogin", "true" }, { "loginDate", "2026/12/14 09:00:00" } });
             Assert.False(World.Active("Canvas/MainMenu"));
             World.Click("Canvas/OnLogin");
             Assert.True(World.RunUntil(() => World.Scene == "Calendar"));

@@ -13,10 +13,12 @@ public class MemberTests
     const string Dates = "Canvas/MainView/CalendarManager/Dates";
 
     /// <summary>Sets what a member login sets (Login saves the user's codes), as Title does.</summary>
-    internal static void SignedIn(string scene, UserData saved = null)
+    internal static void SignedIn(string scene, UserData saved = null, int favorite = 2, Dictionary<string, string> args = null)
     {
         World.BootToTitle();
+        GameManager.gameManager.sceneArgs = args;
         World.Save(saved ?? new UserData { code = "M0001", api_code = "API0001" }, "user_data");
+        GameManager.gameManager.favorite_greatman_id = favorite;
         GameManager.gameManager.apiCode = "API0001";
         GameManager.gameManager.code = "M0001";
         World.Enter(GameDefine.LOGIN_TYPE.LANVETRO_PC, scene);
