@@ -45,6 +45,25 @@ public static class SceneData
                 pair.Find("OnButton").GetComponent<Toggle>().group = group;
             }
         }
+        if (scene == "Trade")
+        {
+            Transform switches = root.transform.Find("Canvas/SwitchModeButtons");
+            ToggleGroup group = switches.GetComponent<ToggleGroup>();
+            foreach (string name in new[] { "TradeListToggle", "MyTradeListToggle", "InApplyListToggle" })
+                switches.Find(name).GetComponent<Toggle>().group = group;
+            switches.Find("TradeListToggle").GetComponent<Toggle>().isOn = true;
+            Transform applyNumbers = root.transform.Find("Canvas/ListViews/MyTrageListsView/OfferListPanel/ApplyNumBtns");
+            for (int i = 0; i < 5; i++)
+            {
+                GameObject button = new GameObject("ApplyNumBtn");
+                button.transform.SetParent(applyNumbers, false);
+                button.AddComponent<Image>();
+                button.AddComponent<Button>();
+                GameObject text = new GameObject("Text");
+                text.transform.SetParent(button.transform, false);
+                text.AddComponent<Text>();
+            }
+        }
         if (scene == "Calendar")
         {
             Transform mainView = root.transform.Find("Canvas/MainView");

@@ -8,6 +8,7 @@ using Xunit;
 
 public sealed class World : IDisposable
 {
+    static readonly string location = StandInSettings.location;
     public readonly string persistent;
 
     public World()
@@ -18,6 +19,7 @@ public sealed class World : IDisposable
         StandInSettings.temporaryCachePath = Path.Combine(persistent, "cache");
         StandInSettings.platform = RuntimePlatform.LinuxPlayer;
         StandInSettings.reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        StandInSettings.location = location;
         // Nothing answers here: the game's own API host is never called from tests.
         DebugManager.debugApiHost = "http://127.0.0.1:1/sp/v1/";
         Application.targetFrameRate = -1;
