@@ -10,11 +10,12 @@ public class CalendarTests
 {
     const string Dates = "Canvas/MainView/CalendarManager/Dates";
 
-    static void EnterAsGuest(Lotterie last)
+    /// <summary>Enters the calendar as a guest, with today's story already drawn when one is given.</summary>
+    static void EnterAsGuest(int todaysStory = 0)
     {
         World.BootToTitle();
         Guest guest = new Guest { favoriteGreatManId = 2 };
-        if (last != null) guest.last_obtained_lotterie = last;
+        if (todaysStory > 0) guest.last_obtained_lotterie = Today(todaysStory);
         World.Save(guest, "guest_user_data");
         World.Enter(GameDefine.LOGIN_TYPE.GUEST, "Calendar");
     }
@@ -42,7 +43,7 @@ public class CalendarTests
     {
         using (new World())
         {
-            EnterAsGuest(null);
+            EnterAsGuest();
             Assert.True(World.RunUntil(() => Host.Find("/PelnorixEngine") != null));
             Assert.True(World.TapUntil(() => !Playing));
             Assert.True(World.RunUntil(() => Host.Find("Canvas/Modal(Clone)") != null));
@@ -65,7 +66,7 @@ public class CalendarTests
     {
         using (new World())
         {
-            EnterAsGuest(Today(3));
+            EnterAsGuest(3);
             Assert.True(World.RunUntil(() => World.Active(Dates)));
             Assert.False(Playing);
             Assert.NotNull(Cell(DateTime.Now.Day).GetComponentInChildren<Stamp>());
@@ -81,6 +82,13 @@ public class CalendarTests
             World.Run(0.1f);
             Assert.NotNull(Cell(DateTime.Now.Day).GetComponentInChildren<Stamp>());
 
+            TouchEventManager swipe = Host.Find("Canvas/MainView/CalendarManager").GetComponent<TouchEventManager>();
+            swipe.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
+            swipe.OnDrag(new UnityEngine.EventSystems.PointerEventData { delta = new Vector2(-100, 0) });
+            swipe.OnPointerUp(new UnityEngine.EventSystems.PointerEventData());
+            Assert.Equal("1", Days()[(int)new DateTime(next.Year, next.Month, 1).DayOfWeek]);
+            World.Click("Canvas/MainView/BackPresentMonthButton");
+
             Button left = Host.Find("Canvas/MainView/CalendarPager/LeftButton").GetComponent<Button>();
             while (left.interactable) World.Click("Canvas/MainView/CalendarPager/LeftButton");
             World.Run(0.1f);
@@ -95,7 +103,7 @@ public class CalendarTests
     {
         using (new World())
         {
-            EnterAsGuest(Today(3));
+            EnterAsGuest(3);
             Assert.True(World.RunUntil(() => World.Active(Dates)));
             Host.Click(Cell(DateTime.Now.Day).GetComponentInChildren<Stamp>().gameObject);
             Assert.True(World.RunUntil(() => Playing));
@@ -112,7 +120,7 @@ public class CalendarTests
     {
         using (new World())
         {
-            EnterAsGuest(Today(3));
+            EnterAsGuest(3);
             Assert.True(World.RunUntil(() => World.Active(Dates)));
             World.Click("Canvas/MainView/ShowRewardViewButton");
             Assert.True(World.Active("Canvas/RewardView/GuestView"));
@@ -136,7 +144,7 @@ public class CalendarTests
     {
         using (new World())
         {
-            EnterAsGuest(Today(3));
+            EnterAsGuest(3);
             Assert.True(World.RunUntil(() => World.Active(Dates)));
             Host.Click(Cell(DateTime.Now.Day).GetComponentInChildren<Stamp>().gameObject);
             Assert.True(World.RunUntil(() => World.Active("/PelnorixEngine/Canvas")));
