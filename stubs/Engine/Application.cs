@@ -83,13 +83,11 @@ namespace UnityEngine
         public static void LogError(object message) { write("[Error] " + (message == null ? "Null" : message.ToString())); }
     }
 
-    public enum KeyCode { None = 0, Return = 13, Space = 32, Escape = 27, Mouse0 = 323, Mouse1 = 324 }
+    public enum KeyCode { None = 0, Return = 13, Space = 32, Mouse0 = 323 }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId;
-        public Vector2 position;
         public TouchPhase phase;
     }
 

@@ -12,8 +12,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    public enum HideFlags { None = 0 }
-
     public class Object
     {
         static int nextId = 1;
@@ -22,7 +20,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get { return _name; } set { _name = value; } }
-        public int GetInstanceID() { return id; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
         public static bool operator ==(Object a, Object b)
@@ -43,7 +40,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Runtime.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Runtime.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -226,7 +222,7 @@ namespace UnityEngine
             foreach (Component c in components.ToArray())
             {
                 if (!(c is MonoBehaviour)) continue;
-                Runtime.CallMethod(c, methodName, value, true);
+                Runtime.CallMethod(c, methodName, value);
             }
         }
     }
@@ -279,7 +275,7 @@ namespace UnityEngine
         }
         public Coroutine StartCoroutine(string methodName)
         {
-            return StartCoroutine((IEnumerator)Runtime.CallMethod(this, methodName, null, false));
+            return StartCoroutine((IEnumerator)Runtime.CallMethod(this, methodName, null));
         }
 
         public void StopCoroutine(IEnumerator routine)
@@ -293,11 +289,6 @@ namespace UnityEngine
         {
             invokes.Add(new Runtime.Invocation { method = methodName, at = Time.time + time });
         }
-        public void CancelInvoke() { invokes.Clear(); }
-        public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-        public bool IsInvoking(string methodName) { return invokes.Exists(i => i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -338,15 +329,12 @@ namespace UnityEngine
             if (was && !now) Runtime.OnDeactivated(gameObject);
         }
 
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent.childList.IndexOf(this); }
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             if (_parent == null) return;
             _parent.childList.Remove(this);
-            _parent.childList.Insert(Math.Max(0, Math.Min(index, _parent.childList.Count)), this);
+            _parent.childList.Add(this);
         }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         /// <summary>Finds a child by name or "a/b" path; on a placeholder a missing path is made.</summary>
         public Transform Find(string name) { return findPath(name, true); }
@@ -392,13 +380,6 @@ namespace UnityEngine
             get { return _parent == null ? _localPosition : _parent.localToWorldMatrix.MultiplyPoint(_localPosition); }
             set { _localPosition = _parent == null ? value : _parent.worldToLocalMatrix.MultiplyPoint(value); }
         }
-        public Quaternion rotation
-        {
-            get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
-            set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
-        }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
     }
 
     /// <summary>Every object's transform is a RectTransform here; its layout values are plain state.</summary>

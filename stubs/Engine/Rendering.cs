@@ -44,12 +44,10 @@ namespace UnityEngine
         Material _material;
         public bool enabled = true;
         public Material material { get { if (_material == null) _material = new Material(Shader.Find("Standard")); return _material; } set { _material = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public Rendering.ShadowCastingMode shadowCastingMode;
         public bool receiveShadows = true;
         public bool useLightProbes = true;
         public Rendering.ReflectionProbeUsage reflectionProbeUsage;
-        public int sortingOrder;
     }
 
     public class MeshRenderer : Renderer { }

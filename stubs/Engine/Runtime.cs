@@ -64,8 +64,6 @@ namespace UnityEngine
 
         /// <summary>Exceptions thrown by the game's code during frames (the engine logs them and goes on).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
-        /// <summary>Work the host runs at the start of every frame (input, typed commands).</summary>
-        public static event Action BeforeFrame;
 
         internal static IEnumerable<GameObject> LiveObjects()
         {
@@ -111,7 +109,6 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Time.frameCount++;
 
-            if (BeforeFrame != null) BeforeFrame();
             SceneManagement.SceneManager.processLoads();
 
             List<MonoBehaviour> behaviours = activeBehaviours();
@@ -119,11 +116,11 @@ namespace UnityEngine
             {
                 if (b.destroyed || b.started || !b.awoken || !b.isActiveAndEnabled) continue;
                 b.started = true;
-                object r = CallMethod(b, "Start", null, false);
+                object r = CallMethod(b, "Start", null);
                 if (r is IEnumerator) b.StartCoroutine((IEnumerator)r);
             }
             foreach (MonoBehaviour b in behaviours)
-                if (!b.destroyed && b.started && b.isActiveAndEnabled) CallMethod(b, "Update", null, false);
+                if (!b.destroyed && b.started && b.isActiveAndEnabled) CallMethod(b, "Update", null);
 
             foreach (Coroutine c in allCoroutines())
                 if (!c.done && !c.endOfFrame && c.readyFrame <= Time.frameCount && (c.waitUntil == null || c.waitUntil())) Step(c);
@@ -134,11 +131,11 @@ namespace UnityEngine
                 {
                     if (i.at > Time.time || b.destroyed) continue;
                     b.invokes.Remove(i);
-                    CallMethod(b, i.method, null, true);
+                    CallMethod(b, i.method, null);
                 }
             }
             foreach (MonoBehaviour b in activeBehaviours())
-                if (!b.destroyed && b.started && b.isActiveAndEnabled) CallMethod(b, "LateUpdate", null, false);
+                if (!b.destroyed && b.started && b.isActiveAndEnabled) CallMethod(b, "LateUpdate", null);
 
             inEndOfFrame = true;
             foreach (Coroutine c in allCoroutines())
@@ -224,26 +221,42 @@ namespace UnityEngine
             Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
         }
 
-        /// <summary>Calls a method by name on a component, as the engine's messages do.</summary>
-        internal static object CallMethod(object target, string methodName, object arg, bool warnMissing)
+        /// <summary>Calls a method by name on a component, as the engine's messages do. The method found for
+        /// a type, name and argument type is kept, since the loop calls Update and the others every frame.</summary>
+        internal static object CallMethod(object target, string methodName, object arg)
+        {
+            Type argType = arg == null ? null : arg.GetType();
+            var key = (target.GetType(), methodName, argType);
+            MethodInfo m;
+            if (!methods.TryGetValue(key, out m))
+            {
+                m = findMethod(key.Item1, methodName, argType);
+                methods[key] = m;
+            }
+            if (m == null) return null;
+            try { return m.Invoke(target, m.GetParameters().Length == 0 ? null : new object[] { arg }); }
+            catch (Exception e) { Report(e); return null; }
+        }
+
+        static readonly Dictionary<(Type, string, Type), MethodInfo> methods = new Dictionary<(Type, string, Type), MethodInfo>();
+
+        static MethodInfo findMethod(Type type, string methodName, Type argType)
         {
             MethodInfo m = null;
-            for (Type t = target.GetType(); t != null && m == null; t = t.BaseType)
+            for (Type t = type; t != null && m == null; t = t.BaseType)
             {
                 foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (mi.Name != methodName) continue;
                     int n = mi.GetParameters().Length;
-                    if (n == 0 || (n == 1 && arg != null && mi.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) || (n == 1 && arg == null && !mi.GetParameters()[0].ParameterType.IsValueType))
+                    if (n == 0 || (n == 1 && argType != null && mi.GetParameters()[0].ParameterType.IsAssignableFrom(argType)) || (n == 1 && argType == null && !mi.GetParameters()[0].ParameterType.IsValueType))
                     {
                         m = mi;
-                        if (n == (arg == null ? 0 : 1)) break;
+                        if (n == (argType == null ? 0 : 1)) break;
                     }
                 }
             }
-            if (m == null) return null;
-            try { return m.Invoke(target, m.GetParameters().Length == 0 ? null : new object[] { arg }); }
-            catch (Exception e) { Report(e); return null; }
+            return m;
         }
 
         internal static void OnAdded(Component c)
@@ -256,8 +269,8 @@ namespace UnityEngine
         {
             if (b.awoken) return;
             b.awoken = true;
-            CallMethod(b, "Awake", null, false);
-            if (!b.destroyed && b.isActiveAndEnabled) CallMethod(b, "OnEnable", null, false);
+            CallMethod(b, "Awake", null);
+            if (!b.destroyed && b.isActiveAndEnabled) CallMethod(b, "OnEnable", null);
         }
 
         internal static void OnActivated(GameObject go)
@@ -268,7 +281,7 @@ namespace UnityEngine
                 MonoBehaviour b = c as MonoBehaviour;
                 if (b == null) continue;
                 if (!b.awoken) awake(b);
-                else if (b.enabled) CallMethod(b, "OnEnable", null, false);
+                else if (b.enabled) CallMethod(b, "OnEnable", null);
             }
             foreach (Transform t in go.transform.childList.ToArray()) OnActivated(t.gameObject);
         }
@@ -280,7 +293,7 @@ namespace UnityEngine
                 MonoBehaviour b = c as MonoBehaviour;
                 if (b == null || !b.awoken) continue;
                 b.StopAllCoroutines();
-                if (b.enabled) CallMethod(b, "OnDisable", null, false);
+                if (b.enabled) CallMethod(b, "OnDisable", null);
             }
             foreach (Transform t in go.transform.childList.ToArray()) OnDeactivated(t.gameObject);
         }
@@ -315,8 +328,8 @@ namespace UnityEngine
                 b.invokes.Clear();
                 if (b.awoken)
                 {
-                    if (b.enabled && comp.gameObject.activeInHierarchy) CallMethod(b, "OnDisable", null, false);
-                    CallMethod(b, "OnDestroy", null, false);
+                    if (b.enabled && comp.gameObject.activeInHierarchy) CallMethod(b, "OnDisable", null);
+                    CallMethod(b, "OnDestroy", null);
                 }
             }
             comp.gameObject.components.Remove(comp);

@@ -23,7 +23,6 @@ namespace UnityEngine
         public RenderMode renderMode;
         public Camera worldCamera;
         public float planeDistance = 100f;
-        public int sortingOrder;
         public float scaleFactor = 1f;
     }
 }
@@ -57,27 +56,11 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public Type type;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
-        public void SetNativeSize() { }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
-    }
-
-    public struct ColorBlock
-    {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
         public bool interactable = true;
-        public ColorBlock colors;
-        public Graphic targetGraphic;
         public bool IsInteractable() { return interactable && enabled && gameObject.activeInHierarchy; }
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
@@ -157,15 +140,10 @@ namespace UnityEngine.UI
         public RectTransform content;
         public bool vertical = true;
         public bool horizontal = true;
-        public float verticalNormalizedPosition = 1f;
-        public float horizontalNormalizedPosition;
-        public Vector2 velocity;
     }
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public Graphic placeholder;
         public int characterLimit;
         string _text = string.Empty;
@@ -239,8 +217,6 @@ namespace UnityEngine.UI
         public int constraintCount = 2;
     }
 
-    public class ContentSizeFitter : UIBehaviour { }
-
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
@@ -248,7 +224,6 @@ namespace UnityEngine.UI
         public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800, 600);
         public ScreenMatchMode screenMatchMode;
-        public float matchWidthOrHeight;
         public float referencePixelsPerUnit = 100f;
         public float scaleFactor = 1f;
     }
