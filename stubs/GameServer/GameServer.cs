@@ -57,7 +57,8 @@ public sealed class GameServer : IDisposable
             HttpListenerContext context;
             try { context = listener.GetContext(); }
             catch (Exception) { return; }
-            answer(context);
+            try { answer(context); }
+            catch (Exception) { }   // the client left or the server was disposed mid-request: that request ends
         }
     }
 
