@@ -35,6 +35,7 @@ public class MemberTests
         World.BootToTitle();
         StandInSettings.platform = RuntimePlatform.OSXEditor;
         World.Call(World.Controller<TitleSceneController>(), "onClickLanvetroLoginBtn");
+        Assert.True(World.RunUntil(() => Host.Find("Canvas/Modal(Clone)/Header/Text") != null));
         World.Run(0.5f);
     }
 

@@ -41,9 +41,10 @@ public sealed class Server : IDisposable
     /// <summary>The API paths requested so far (without sp/v1/), in order.</summary>
     public List<string> Paths { get { return server.Requests.Select(r => r.path.Substring("sp/v1/".Length)).ToList(); } }
 
-    /// <summary>The form of the last request to that API path.</summary>
+    /// <summary>The form of the last request to that API path (waiting for it: the game sends some requests without waiting on them).</summary>
     public Dictionary<string, string> Form(string path)
     {
+        World.RunUntil(() => server.Requests.Any(r => r.path == "sp/v1/" + path));
         return server.Requests.Last(r => r.path == "sp/v1/" + path).form;
     }
 
