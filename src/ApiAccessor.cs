@@ -102,8 +102,6 @@ public class ApiAccessor : MonoBehaviour {
 
 				accessor.endAccess();
 				accessor = null;
-				// This branch returns before the indicator-hiding block below.
-				return;
 
 			}else{
 				jsonResult = JsonUtility.FromJson<JsonDeserialization.Results>(result);
@@ -216,10 +214,12 @@ public class ApiAccessor : MonoBehaviour {
 			_isCheckTimeOut = false;
 
 			string results = www.text;
-				// For GET, a transport error is only logged. Neither callback runs on this path.
+				// For GET, a transport error is reported as null, the generic 900000 error.
 				if (www.error != null){
 					Debug.Log("ERROR : " + www.error + " url : " + url);
-
+					if(_onError != null){
+						_onError(null);
+					}
 				}else{
 					//成功処理呼び出し
 					if(results != string.Empty){

@@ -116,7 +116,6 @@ public class AssetBundleLoader : MonoBehaviour {
 				} else {
 					Debug.Log ("Load From Cache : " + _url);
 				}
-				_onLoad (_progress);
 				yield return null;
 			}
 
@@ -149,7 +148,7 @@ public class AssetBundleLoader : MonoBehaviour {
 			yield return StartCoroutine (coroutine);
 			Object[] objects = (Object[])coroutine.Current;
 			if(_onComplete != null){
-				if (isCached == false) {
+				if (isCached == false && _onLoad != null) {
 					_progress = 1;
 					_onLoad(_progress);
 				}

@@ -89,7 +89,9 @@ public class BadgeManager : MonoBehaviour {
 				onDone.Invoke();
 			}
 		}, () => {
-			return;
+			if(onDone != null){
+				onDone.Invoke();
+			}
 		});
 	}
 }

@@ -251,24 +251,22 @@ public class DebugManager : MonoBehaviour
 	{
 		Debug.Log(Application.temporaryCachePath);
         string persistanDir = Application.persistentDataPath + "/save_data";
-        // With no save folder, it returns before resetting the login state or clearing the cache.
-        if (!Directory.Exists(persistanDir))
+        // With no save folder, only the files are skipped; the login state and cache are still cleared.
+        if (Directory.Exists(persistanDir))
 		{
-			return;
+			//ファイル一覧を取得。
+			string[] persistanceFilePath = Directory.GetFiles(persistanDir);
+
+			
+			foreach (string path in persistanceFilePath){
+				// Clears attributes such as read-only so File.Delete does not fail.
+				File.SetAttributes(path,FileAttributes.Normal);
+				File.Delete(path);
+			}
+
+	        // Non-recursive, so it throws if save_data contains subfolders.
+	        Directory.Delete(persistanDir, false);
 		}
-
-		//ファイル一覧を取得。
-		string[] persistanceFilePath = Directory.GetFiles(persistanDir);
-
-		
-		foreach (string path in persistanceFilePath){
-			// Clears attributes such as read-only so File.Delete does not fail.
-			File.SetAttributes(path,FileAttributes.Normal);
-			File.Delete(path);
-		}
-
-        // Non-recursive, so it throws if save_data contains subfolders.
-        Directory.Delete(persistanDir, false);
         
 
 

@@ -30,7 +30,7 @@ public static class GameDefine
     public const float DEFAULT_VOICE_VOLUME = 0.55F;
     
     /** ドメイン */
-    public const string API_HOST = @"http://m.gamehost.example/sp/v1/";
+    public const string API_HOST = @"https://m.gamehost.example/sp/v1/";
 
     /** MIXIアプリ用コンシューマキー */
     public const string LANVETRO_CONSUMER_KEY = @"YOUR_LANVETRO_CONSUMER_KEY";

@@ -45,7 +45,7 @@ public class GameTextsAssetManager : MonoBehaviour
     {
         bool result = false;
 
-        if(objects == null)
+        if(objects == null || objects.Length == 0)
         {
             Debug.Log("アセットバンドルが無いか中身が空です");
             result = false;

@@ -70,8 +70,8 @@ public class GpsChecker : MonoBehaviour
                 deltaTime = (float)(System.DateTime.Now - startTime).TotalMilliseconds;
                 Debug.Log("GPS初期化中 : 経過時間 : " + deltaTime);
 
-                // On timeout and failure the service is stopped but this object is not destroyed,
-                // unlike the disabled and success paths.
+                // On timeout and failure the service is stopped and this object is destroyed, as on
+                // the disabled and success paths.
                 if(deltaTime >= 30000)
                 {
                     Debug.Log("GPS取得タイムアウト");
@@ -79,6 +79,7 @@ public class GpsChecker : MonoBehaviour
                         _onError(2);
 
                     Input.location.Stop();
+                    Destroy(gameObject);
                     yield break;
                 }
             }
@@ -89,6 +90,7 @@ public class GpsChecker : MonoBehaviour
                 if (_onError != null)
                     _onError(3);
                 Input.location.Stop();
+                Destroy(gameObject);
                 yield break;
             }
             else

@@ -16,6 +16,9 @@ public class GreatManIconAssetsManager : MonoBehaviour
 	/// </summary>
 	public static void setAssets( Object[] objects ){
 		_sprites = new List<Sprite>();
+		if( _default == null ){
+			_default = Resources.Load<Sprite>( "Default/greatman/icon/default" );
+		}
 
 		if( objects == null ){
 			Debug.Log( "アセットバンドルが無いか中身が空です" );
@@ -28,9 +31,6 @@ public class GreatManIconAssetsManager : MonoBehaviour
 				_sprites.Add( (Sprite)obj );
 			}
 		}
-		if( _default == null ){
-			_default = Resources.Load<Sprite>( "Default/greatman/icon/default" );
-		}
 	}
 	
 	/// <summary>
@@ -39,6 +39,9 @@ public class GreatManIconAssetsManager : MonoBehaviour
 	public static Sprite getSprite( int id ){
 		if( _sprites == null ) {
 			Debug.Log( "偉人アイコンアセットが存在しません" );
+			if( _default == null ){
+				_default = Resources.Load<Sprite>( "Default/greatman/icon/default" );
+			}
 			return _default;
 		}
 

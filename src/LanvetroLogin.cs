@@ -90,10 +90,11 @@ public class LanvetroLogin : MonoBehaviour
                     + "&scope=r_profile%20mixi_apps2"
                     + "&display=" + display;
         url += "&server_state=" + server_state;
+        url += "&state=" + state;
         Debug.Log("lanvetro: Authorization Code をリクエスト : " + url);
 		NewWebView webView = NewWebView.create();
-		// Closing the web view by hand counts as a cancel; a successful code path removes this
-		// handler first so it does not also report a cancel.
+		// Closing the web view by hand counts as a cancel; a successful code path replaces this
+		// handler with one that only disposes the view, so it does not also report a cancel.
 		webView.onCompleteClose.addEvent(()=>{
 			webView.dispose();
             if (_onCancel != null)
@@ -109,6 +110,7 @@ public class LanvetroLogin : MonoBehaviour
             Debug.Log("lanvetro: Authorization Code : " + code);
 			if(webView != null){
 				webView.onCompleteClose.removeAllActions();
+				webView.onCompleteClose.addEvent(webView.dispose);
 				webView.close();
 			}
 			requestToken(code, server_state);
@@ -162,9 +164,14 @@ public class LanvetroLogin : MonoBehaviour
         var api = ApiAccessor.create();
         api.onSuccess = (json) => {
             Debug.Log(json);
-            // Each of the three checks below ends in onError, so onDone only ever receives a
-            // non-empty id.
-            LanvetroUserEntery lanvetro = JsonUtility.FromJson<LanvetroUserEntery>(json);
+            // A reply that does not parse and each of the three checks below end in onError, so
+            // onDone only ever receives a non-empty id.
+            LanvetroUserEntery lanvetro = null;
+            try{
+                lanvetro = JsonUtility.FromJson<LanvetroUserEntery>(json);
+            }catch(Exception e){
+                Debug.Log("Json error : " + e.Message);
+            }
             if (lanvetro == null)
             {
                 if (_onError != null)

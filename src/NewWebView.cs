@@ -125,13 +125,12 @@ public class NewWebView : MonoBehaviour {
                     }
                 }
             },
-            enableWKWebView: false);
-
-        // Defines window.Unity.call, which sends a message by briefly adding an iframe with a
-        // "unity:" src. It must be registered before the next script, whose load handler calls
-        // Unity.call.
-        _webViewObject.EvaluateJS(
-@"window.addEventListener('load', function() {
+            ld: (url) => {
+                // Scripts belong to the page they run in, so both run again in each page once it
+                // has loaded. The first defines window.Unity.call, which sends a message by briefly
+                // adding an iframe with a "unity:" src; the second uses it.
+                _webViewObject.EvaluateJS(
+@"
     window.Unity = {
        call:function(msg) {
            var iframe = document.createElement('IFRAME');
@@ -140,15 +139,14 @@ public class NewWebView : MonoBehaviour {
            iframe.parentNode.removeChild(iframe);
            iframe = null;
        }
-    }
-}, false);");
+    };");
 
-        // On page load this reports the query string, e.g. "?id=3" arrives at _onLoad as "?id=3".
-        _webViewObject.EvaluateJS(
-            @"window.addEventListener('load', function() {
-    var url = window.location.search;
-    Unity.call('load : ' + url );
-}, false);");
+                // Reports the page's query string, e.g. "?id=3" arrives at _onLoad as "?id=3".
+                _webViewObject.EvaluateJS(
+                    @"var url = window.location.search;
+    Unity.call('load : ' + url );");
+            },
+            enableWKWebView: false);
 
         // Header and footer heights are in canvas units and are scaled to pixels, e.g. 100 * 2.0
         // gives a 200px top margin.

@@ -27,6 +27,7 @@ public class ProfileImageAssetManager : MonoBehaviour {
 	public static void setAssets(UnityEngine.Object[] objects) {
 		
 		_sprites = new List<Sprite>();
+		if ( _default == null ) _default = Resources.Load<Sprite>("Default/greatman/profile/default");
 		if ( objects == null ) {
 			Debug.Log ("アセットバンドルが無いか中身が空です");
 			return;
@@ -51,13 +52,12 @@ public class ProfileImageAssetManager : MonoBehaviour {
 				
 			}
 		}
-	
-		if ( _default == null ) _default = Resources.Load<Sprite>("Default/greatman/profile/default");
 	}
 	
 	public static Sprite getSprite(int greatManId) {
 		if ( _sprites == null ) {
 			Debug.Log("偉人プロフィールアセットが存在しません");
+			if ( _default == null ) _default = Resources.Load<Sprite>("Default/greatman/profile/default");
 			return _default;
 		}
 		

@@ -20,6 +20,7 @@ public class ResourcesManager : MonoBehaviour
 	private float _progress = 0.0f;
 	private int _downLoadNum;
 	private int _downLoadedNum;
+	private Coroutine _loadAssetsCoroutine;
 
 	public bool isLoadDone
 	{
@@ -63,7 +64,7 @@ public class ResourcesManager : MonoBehaviour
 			}
 
 			resourceinfos = gettedresourceInfos;
-			StartCoroutine(startLoadAssets());
+			_loadAssetsCoroutine = StartCoroutine(startLoadAssets());
 
 		};
 		var host = GameManager.assetBundleHost;
@@ -77,7 +78,7 @@ public class ResourcesManager : MonoBehaviour
 			{
 				if (onDone != null)
 				{
-					onDone(resourceinfos);
+					onDone(resourceInfos);
 				}
 			}
 		);
@@ -360,7 +361,7 @@ public class ResourcesManager : MonoBehaviour
 					},
 					()=>
 					{
-						StopCoroutine(startLoadAssets());
+						StopCoroutine(_loadAssetsCoroutine);
 						_isError = true;
 					}
 				);
@@ -387,6 +388,8 @@ public class ResourcesManager : MonoBehaviour
                     GameTextsAssetManager.getText("error_modal_message_unexpected_with_backtotitle")
                 };
                 ErrorModalManager.show(error, 904000, null, ErrorModalManager.ErrorType.UNEXPECTED);
+                StopCoroutine(_loadAssetsCoroutine);
+                _isError = true;
                 Destroy(manager);
             },
 			false
@@ -649,9 +652,9 @@ public class ResourcesManager : MonoBehaviour
 
     public static ResourceFileInfo getGreatManResourceInfo (int greatManId)
     {
-        // Pads to at least 3 digits and matches by substring, e.g. id 7 gives "live2d/ch007". The
-        // first list entry containing it is returned, or null.
-        string file = "live2d/ch" + string.Format("{0:000}", greatManId);
+        // Pads to at least 4 digits, as the bundle names do, and matches by substring, e.g. id 7
+        // gives "live2d/ch0007". The first list entry containing it is returned, or null.
+        string file = "live2d/ch" + string.Format("{0:0000}", greatManId);
         var info = resourceinfos.Find((ResourceFileInfo i) => { return i.file.IndexOf(file) > -1; });
 
         return info;

@@ -62,21 +62,21 @@ public class WebViewManager : MonoBehaviour {
     public void close(UnityAction onClose) {
 
 
-        if (_webViewObject == null) {
+        if (_webViewObject == null || IsInvoking("startClose")) {
             return;
         }
         
         _onClose = onClose;
         
-        _webViewObject.LoadURL("blank");
+        _webViewObject.LoadURL("about:blank");
         _webViewObject.SetVisibility(false);
         Invoke("startClose", 0.1f);
     }
 
     private void startClose()
     {
-        // Destroys only the component; its "WebViewObject" GameObject stays in the scene.
-        Destroy(_webViewObject);
+        // Destroys the web view's own "WebViewObject" GameObject with it.
+        Destroy(_webViewObject.gameObject);
         _webViewObject = null;
 
         Invoke("completeClose", 0.1f);

@@ -50,7 +50,15 @@ public class ApiTests
             new Thread(() => { HttpListenerContext c = failing.GetContext(); c.Response.StatusCode = 500; c.Response.Close(); }) { IsBackground = true }.Start();
             DebugManager.debugApiHost = "http://127.0.0.1:" + port + "/sp/v1/";
             Assert.Equal(900000, Request("versions/valid").core.status);
+            World.Run(0.1f);
+            Assert.Null(Object.FindObjectOfType<InertFilter>());
             failing.Close();
+
+            // A GET that finds no server reports the same error instead of waiting for ever.
+            Results refused = null;
+            ApiAccessor.request("badges", null, r => refused = r, r => refused = r);
+            Assert.True(World.RunUntil(() => refused != null));
+            Assert.Equal(900000, refused.core.status);
 
             StandInSettings.reachability = NetworkReachability.NotReachable;
             Results unreachable = Request("versions/valid");

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Reflection;
+using JsonDeserialization;
 using SaveData;
 using UnityEngine;
 using Xunit;
@@ -21,6 +24,43 @@ public class BootTests
             Assert.True(World.Logged("追加データダウンロード完了"));
             Assert.Null(Object.FindObjectOfType<ErrorModalManager>());
             World.NoErrors();
+        }
+    }
+
+    [Fact]
+    public void ResourceListAndBundlesLoadOrEndInAnErrorAndPicturesFallBackToTheirDefault()
+    {
+        using (World world = new World())
+        using (Server server = new Server(world))
+        {
+            World.BootToTitle();
+            Assert.Equal("greatman/live2d/ch0001_0001.bin", ResourcesManager.getGreatManResourceInfo(1).file);
+
+            // The list handed on is the one just read, not the one kept from before.
+            List<ResourceFileInfo> read = null;
+            ResourcesManager.resourceinfos = null;
+            ResourcesManager.create().getResourceManageFile(GameManager.assetBundleHost, list => read = list);
+            Assert.True(World.RunUntil(() => read != null));
+            ResourcesManager.resourceinfos = read;
+
+            // A member's bundle comes from the server, also to a loader that takes no progress.
+            GameManager.gameManager.loginType = GameDefine.LOGIN_TYPE.LANVETRO_PC;
+            GameManager.assetBundleHost = server.ApiHost;
+            server.Answer("ui/ui.bin", "{}");
+            Object[] got = null;
+            AssetBundleLoader.create().loadAssets("ui/ui.bin", objects => got = objects, null, null);
+            Assert.True(World.RunUntil(() => got != null));
+
+            // A listed bundle that the server doesn't have ends the loading with an error.
+            server.Answer("resources.json", "{\"version\": 1, \"files\": [{\"file\": \"ui/none.bin\", \"version\": 1}]}");
+            ResourcesManager manager = ResourcesManager.create();
+            manager.loadAssets();
+            Assert.True(World.RunUntil(() => manager.isError));
+
+            // Without a bundle, the portraits still have their default.
+            typeof(ProfileImageAssetManager).GetField("_default", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ProfileImageAssetManager.setAssets(null);
+            Assert.Equal("default", ProfileImageAssetManager.getSprite(1).name);
         }
     }
 
@@ -52,6 +92,20 @@ public class BootTests
             Assert.True(Host.RunUntil(() => World.Scene == "FinalImage", 5));
             Assert.Empty(UnityEngine.SceneManagement.SceneManager.GetRoot("FinalImage").GetComponents<MonoBehaviour>());
             World.NoErrors();
+        }
+    }
+
+    [Fact]
+    public void LanvetroSignInPageGetsItsScriptsOnceLoaded()
+    {
+        using (new World())
+        {
+            World.BootToTitle();
+            NewWebView view = NewWebView.create();
+            view.loadUrl("https://lanvetro.jp/connect_authorize.pl?display=pc", null, null);
+            WebViewObject page = view.GetComponent<WebViewObject>();
+            Assert.Contains(page.scripts, script => script.Contains("window.Unity = {"));
+            Assert.Contains(page.scripts, script => script.Contains("Unity.call('load : '"));
         }
     }
 }

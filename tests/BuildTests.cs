@@ -56,6 +56,24 @@ public class BuildTests
             File.WriteAllBytes(dir + "kc.bin", bytes);
             Assert.False(KcSaveLoadUtil.stfLoad(ref back, dir, "kc.bin", key));
             Assert.False(KcSaveLoadUtil.stfLoad(ref back, dir, "kc.bin", new byte[] { 9 }));
+
+            // A stored hash length of 0 leaves nothing to compare; an empty or cut file is no save.
+            bytes[bytes.Length - 1] ^= 0xFF;
+            byte[] noHash = new byte[bytes.Length - bytes[0]];
+            System.Buffer.BlockCopy(bytes, 1 + bytes[0], noHash, 1, noHash.Length - 1);
+            File.WriteAllBytes(dir + "kc.bin", noHash);
+            Assert.False(KcSaveLoadUtil.stfLoad(ref back, dir, "kc.bin", key));
+            File.WriteAllBytes(dir + "kc.bin", new byte[0]);
+            Assert.False(KcSaveLoadUtil.stfLoad(ref back, dir, "kc.bin", key));
+            File.WriteAllBytes(dir + "kc.bin", new byte[] { 16, 1, 2 });
+            Assert.False(KcSaveLoadUtil.stfLoad(ref back, dir, "kc.bin", key));
+
+            // The bytes may only build the type asked for.
+            Assert.True(KcSaveLoadUtil.stfSave(dir, "list.bin", new System.Collections.Generic.List<int> { 4, 5 }, key));
+            System.Collections.Generic.List<int> list = null;
+            Assert.True(KcSaveLoadUtil.stfLoad(ref list, dir, "list.bin", key));
+            Assert.Equal(new[] { 4, 5 }, list);
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => KcSaveLoadUtil.stfLoad(ref back, dir, "list.bin", key));
         }
     }
 }

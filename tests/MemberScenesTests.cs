@@ -245,7 +245,7 @@ public class MemberScenesTests
 
             WebViewObject page = Host.Find("/WebViewObject").GetComponent<WebViewObject>();
             World.Click("Canvas/MainMenu/MenuButtonGreatMan");
-            Assert.Equal("blank", page.url);
+            Assert.Equal("about:blank", page.url);
             Assert.False(page.visibility);
             Assert.True(World.RunUntil(() => World.Scene == "GreatMan"));
             Assert.Contains("versions/valid", server.Paths);
@@ -288,6 +288,11 @@ public class MemberScenesTests
             Assert.Empty(Directory.GetFiles(Application.temporaryCachePath));
             Assert.Equal(string.Empty, GameManager.gameManager.userName);
             Assert.Equal("GameManager", GameManager.gameManager.name);
+            Assert.Equal(GameDefine.LOGIN_TYPE.NONE, GameManager.gameManager.loginType);
+
+            // With no saves left, a logout still signs the member out.
+            GameManager.gameManager.loginType = GameDefine.LOGIN_TYPE.LANVETRO_PC;
+            DebugManager.logout();
             Assert.Equal(GameDefine.LOGIN_TYPE.NONE, GameManager.gameManager.loginType);
         }
     }

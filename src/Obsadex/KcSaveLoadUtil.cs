@@ -16,7 +16,7 @@ namespace Obsadex
 		}
 		private static bool stfprvIsEqualBytes( byte[] i_Bytes1, byte[] i_Bytes2 )
 		{
-			int ls_Count = i_Bytes1.Length;
+			int ls_Count = i_Bytes1.Length; if ( ls_Count != i_Bytes2.Length ) { return false; }
 			int ls_LoopCounter = 0;
 			bool ans = true;
 			for ( ls_LoopCounter = 0; ls_LoopCounter < ls_Count; ls_LoopCounter++ ) { if ( i_Bytes1[ls_LoopCounter] != i_Bytes2[ls_LoopCounter] ) { ans = false; break; } }
@@ -58,9 +58,9 @@ namespace Obsadex
 				try { l_ReadBytes = new byte[l_FS.Length]; l_FS.Read( l_ReadBytes, 0, l_ReadBytes.Length ); }
 				catch ( IOException ) { }
 			}
-			if ( null == l_ReadBytes ) { return false; }
+			if ( ( null == l_ReadBytes ) || ( 0 == l_ReadBytes.Length ) ) { return false; }
 
-			int ls_HashBytesLength = l_ReadBytes[0];
+			int ls_HashBytesLength = l_ReadBytes[0]; if ( l_ReadBytes.Length < 1 + ls_HashBytesLength ) { return false; }
 			byte[] l_ReadHashBytes = new byte[ls_HashBytesLength];
 			byte[] l_ReadCompressSerializeBytes = new byte[l_ReadBytes.Length - ls_HashBytesLength - 1];
 			System.Buffer.BlockCopy( l_ReadBytes, 1, l_ReadHashBytes, 0, ls_HashBytesLength );

@@ -289,6 +289,7 @@ namespace UnityEngine
         {
             invokes.Add(new Runtime.Invocation { method = methodName, at = Time.time + time });
         }
+        public bool IsInvoking(string methodName) { return invokes.Exists(i => i.method == methodName); }
     }
 
     public class Transform : Component, IEnumerable
