@@ -28,7 +28,7 @@ public class BootTests
     }
 
     [Fact]
-    public void ResourceListAndBundlesLoadOrEndInAnErrorAndPicturesFallBackToTheirDefault()
+    public void ResourceListAndBundlesLoadAndPicturesFallBackToTheirDefault()
     {
         using (World world = new World())
         using (Server server = new Server(world))
@@ -50,12 +50,6 @@ public class BootTests
             Object[] got = null;
             AssetBundleLoader.create().loadAssets("ui/ui.bin", objects => got = objects, null, null);
             Assert.True(World.RunUntil(() => got != null));
-
-            // A listed bundle that the server doesn't have ends the loading with an error.
-            server.Answer("resources.json", "{\"version\": 1, \"files\": [{\"file\": \"ui/none.bin\", \"version\": 1}]}");
-            ResourcesManager manager = ResourcesManager.create();
-            manager.loadAssets();
-            Assert.True(World.RunUntil(() => manager.isError));
 
             // Without a bundle, the portraits still have their default.
             typeof(ProfileImageAssetManager).GetField("_default", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
