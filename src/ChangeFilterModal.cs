@@ -170,10 +170,11 @@ public class ChangeFilterModal : MonoBehaviour {
 
 	/// <summary>
 	/// Builds icons for one page; an icon whose id is already in the ignore list starts OFF,
-	/// otherwise it adds to _onIconNum.
+	/// otherwise it adds to _onIconNum, which counts this page's icons only.
 	/// </summary>
 	private void createIcons(int pageNo) {
 		_icons = new List<GreatManIcon> ();
+		_onIconNum = 0;
 
 		// pageNo is 1-based.
 		List<JsonDeserialization.GreatManInfo> greatManInfoList = _greatManInfoByPage [pageNo - 1];

@@ -104,9 +104,7 @@ public class ErrorModalManager : ModalManager
         }
         else if (code == 503002)
         {
-            // 503002 uses the onRetry field instead of the retryAction argument, so retry does
-            // nothing unless onRetry was set beforehand.
-            openUnexpectedErrorModalWithRetry(canvas, messages, code, onRetry);
+            openUnexpectedErrorModalWithRetry(canvas, messages, code, retryAction);
         }
         else if (code == 900001)
         {

@@ -15,9 +15,11 @@ public class ImageFader : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// IN goes from alpha 0 to 1, OUT from 1 to 0; a new call replaces any pending callback.
+	/// IN goes from alpha 0 to 1, OUT from 1 to 0; a new call replaces any running fade and its
+	/// pending callback.
 	/// </summary>
 	public void fade( TYPE type, float time, UnityAction onComplete ){
+		iTween.Stop( gameObject );
 		_onComplete = onComplete;
 
 		float from = 0;

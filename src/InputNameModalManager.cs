@@ -59,7 +59,7 @@ public class InputNameModalManager : ModalManager
 				}
 				modal.addButton("はい",()=>{
 					modal.onCompleteClose.Add(()=>{
-						// The name is not added to endParams, so onEnd receives it empty.
+						endParams.Add("name", _tempName);
 						end();
 					});
 					modal.close();

@@ -19,8 +19,9 @@ public class ListHeader : MonoBehaviour {
 
 	public Text addText(string str){
 		GameObject obj = (GameObject)Instantiate( Resources.Load("Prefabs/UI/ListHeaderText") );
-		// Scale is not reset here, unlike addButton.
+		// Scale is reset, as in addButton, so the text keeps its size under a scaled canvas.
 		obj.transform.SetParent( _contentsTF );
+		obj.transform.localScale = Vector3.one;
 		Text text = obj.GetComponent<Text>();
 		text.text = str;
 

@@ -31,8 +31,8 @@ public class ListPanel : MonoBehaviour {
 		contentTF.localScale = Vector3.one;
 		contentTF.localPosition = Vector3.zero;
 
-		// Height is tallied by hand, one spacing per child, so a child without a LayoutElement
-		// throws here.
-		_le.preferredHeight += le.preferredHeight + _vlg.spacing;
+		// Height is tallied by hand, one spacing between each two children, so a child without a
+		// LayoutElement throws here.
+		_le.preferredHeight += le.preferredHeight + (transform.childCount > 1 ? _vlg.spacing : 0);
 	}
 }

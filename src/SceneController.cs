@@ -49,6 +49,8 @@ public class SceneController : MonoBehaviour {
 	 */
 	public static SceneController create(){
 		var gameObject = new GameObject("SceneController");
+		// Awake looks for the "Canvas" child that a scene root holds, so it is made first.
+		new GameObject("Canvas").AddComponent<Canvas>().transform.SetParent(gameObject.transform);
 		var sceneController = gameObject.AddComponent<SceneController>();
 		
 		return sceneController;

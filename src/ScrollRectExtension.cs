@@ -66,9 +66,9 @@ public class ScrollRectExtension : ScrollRect
 
         if (_pressedIcon != null)
         {
-            // The tap action fires only when the pointer moved more than half a pixel between drag
-            // start and end.
-            if (distanceX > 0.5f || distanceY > 0.5f)
+            // The tap action fires only when the pointer ended within half a pixel of where the drag
+            // started; a drag that scrolled the list is no tap.
+            if (distanceX <= 0.5f && distanceY <= 0.5f)
             {
 
                 _pressedIcon.executeTapAction();

@@ -11,18 +11,17 @@ public class StorehouseButton : Button {
         Text itemNumTxt = transform.GetComponentInChildren<Text>();
         itemNumTxt.text = currentNum + "/" + maxNum;
 
-        // At or over capacity a warning animation loops forever; calling this again starts another
-        // loop.
+        // At or over capacity a warning animation loops until the next count replaces it; below
+        // capacity the button shows its own colour again.
+        iTween.Stop(gameObject);
+        transform.GetComponent<Image>().color = Color.white;
         if (currentNum >= maxNum)
         {
             startMaxNumWarningAnime();
         }
 
-        // Only disables the button; a later positive count does not re-enable it.
-        if (currentNum <= 0)
-        {
-            interactable = false;
-        }
+        // Disabled while empty, enabled again once there are items.
+        interactable = currentNum > 0;
     }
 
     private Image _btnImage;

@@ -583,8 +583,8 @@ public class TradeSceneController : SceneController
       GpsChecker.getLocation(
         (Vector2 location) => {
           // success
-          lat = location.x.ToString();
-          lng = location.y.ToString();
+          lat = location.x.ToString(System.Globalization.CultureInfo.InvariantCulture);
+          lng = location.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
           isGetLocationDone = true;
         },
@@ -744,7 +744,7 @@ public class TradeSceneController : SceneController
                         (JsonDeserialization.Results results) => {
                           ErrorModalManager.show(results.errors, results.core.status, delegate() {
                             this.StopCoroutine(getMyExhibitions(onDone));
-                            this.StartCoroutine(getMyExhibitions(onDone));
+                            this.StartCoroutine(getMyExhibitions(onDone, filterInfo));
                           }, ErrorModalManager.ErrorType.API);
                         },
                         ApiAccessor.TYPE.POST);
@@ -828,7 +828,7 @@ public class TradeSceneController : SceneController
                         },
                         (JsonDeserialization.Results results) => {
                           ErrorModalManager.show(results.errors, results.core.status, delegate() {
-                            this.StartCoroutine(getUserStories(requestUrl, filterId, comparedStoryId, onDone));
+                            this.StartCoroutine(getUserStories(requestUrl, filterId, comparedStoryId, onDone, filterInfo));
                           }, ErrorModalManager.ErrorType.API);
                         },
                         ApiAccessor.TYPE.POST, false);
@@ -1593,8 +1593,8 @@ public class TradeSceneController : SceneController
       (Vector2 location) => {
         isGetLocationDone = true;
 
-        requestParams.Add("lat", location.x.ToString());
-        requestParams.Add("lng", location.y.ToString());
+        requestParams.Add("lat", location.x.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        requestParams.Add("lng", location.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
       },
       (int errorCode) => {
         isGetLocationDone = true;

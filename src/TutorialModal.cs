@@ -39,7 +39,7 @@ public class TutorialModal : MonoBehaviour {
 						}
 					}
 				},
-				() => {  }
+				() => { if(onDone != null) onDone(); }
 			);
 			return;
 		} 

@@ -91,6 +91,12 @@ public class ApiTests
             World.Click(Modal + "Footer/ButtonGrid/ButtonBlue(Clone)[0]");
             Assert.True(World.RunUntil(() => retried && Object.FindObjectOfType<ErrorModalManager>() == null));
 
+            retried = false;
+            ErrorModalManager.show(Messages(), 503002, () => retried = true, ErrorModalManager.ErrorType.API);
+            World.Run(0.5f);
+            World.Click(Modal + "Footer/ButtonGrid/ButtonBlue(Clone)[0]");
+            Assert.True(World.RunUntil(() => retried && Object.FindObjectOfType<ErrorModalManager>() == null));
+
             ErrorModalManager.show(Messages(), 123456, null, ErrorModalManager.ErrorType.API);
             World.Run(0.1f);
             Assert.Null(Object.FindObjectOfType<ErrorModalManager>());

@@ -36,6 +36,7 @@ public class BuildTests
             Assert.Equal("Splash", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Runtime.Frame();
             Assert.True(World.Logged("デバイストークン再取得"));
+            Assert.NotNull(SceneController.create().canvas);
         }
     }
 

@@ -49,6 +49,27 @@ public class GuestTests
     }
 
     [Fact]
+    public void NameInputHandsOnTheConfirmedName()
+    {
+        using (new World())
+        {
+            World.BootToTitle();
+            System.Collections.Generic.Dictionary<string, string> ended = null;
+            InputNameModalManager names = InputNameModalManager.create();
+            names.init(World.Controller<TitleSceneController>().canvas, end => ended = end, new System.Collections.Generic.Dictionary<string, string>());
+            names.openModal(0);
+            World.Run(0.5f);
+            Host.Find("Canvas/Modal(Clone)/Content/ContentBody/InputField(Clone)").GetComponent<UnityEngine.UI.InputField>().text = "ヨハン";
+            World.Click(Footer + "ButtonBlue(Clone)");
+            World.Run(0.8f);
+            Assert.Equal("ヨハン", World.Text("Canvas/Modal(Clone)/Content/ContentBody/ModalText(Clone)[1]"));
+            World.Click(Footer + "ButtonBlue(Clone)[0]");
+            Assert.True(World.RunUntil(() => ended != null));
+            Assert.Equal("ヨハン", ended["name"]);
+        }
+    }
+
+    [Fact]
     public void FirstGreatManLoadsEveryModelAndDecideSavesTheFavouriteThenAnnounces()
     {
         using (new World())

@@ -165,6 +165,14 @@ public class TradeTests
             Assert.Equal("2", own.Single().transform.Find("StoryNo").GetComponent<Text>().text);
 
             Tap(slots[1]);
+            // A slow scroll that began on the story is no tap on it.
+            ScrollRectExtension scroll = Host.Find(MyList + "StoryIconsScrollView").AddComponent<ScrollRectExtension>();
+            own.Single().OnPointerDown(new PointerEventData());
+            scroll.OnBeginDrag(new PointerEventData { position = new Vector2(100, 100) });
+            scroll.OnDrag(new PointerEventData { position = new Vector2(100, 104), delta = new Vector2(0, 4) });
+            scroll.OnEndDrag(new PointerEventData { position = new Vector2(100, 104) });
+            World.Run(0.3f);
+            Assert.DoesNotContain("exchange/myexhibitions/set", server.Paths);
             Tap(own.Single());
             Assert.True(World.RunUntil(() => Host.Find(Modal) != null && Header() == "出品完了"));
             Assert.Equal(new[] { "6", "2", "35.6812" }, new[] { server.Form("exchange/myexhibitions/set")["story_id"], server.Form("exchange/myexhibitions/set")["slot"], server.Form("exchange/myexhibitions/set")["lat"] });

@@ -93,6 +93,7 @@ namespace Calendar
 
         public void clearDate()
         {
+            _date = 0;
             _dateText.text = string.Empty;
             // Resets the base colour; the text colour set by setColor is not reset here.
             _baseImage.color = GameDefine.Color.CALENDAR_BASE_DEFAULT;

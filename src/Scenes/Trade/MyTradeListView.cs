@@ -297,7 +297,7 @@ namespace Scenes.Trade {
 
 			_selectedSlotIndex = index;
 
-			// Always adds a new blinker; cancelIconAddedMode only stops it and does not remove it.
+			// Always adds a new blinker; the one stopped by cancelIconAddedMode removes itself.
 			ImageBlinker blinker = _offerIcons [index].gameObject.AddComponent<ImageBlinker> ();
 			blinker.startBlink ();
 		}
