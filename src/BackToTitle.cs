@@ -30,9 +30,8 @@ public class BackToTitle : MonoBehaviour {
 	private IEnumerator initMaster(UnityEngine.Events.UnityAction onDone){
 		var masterManager = MasterDataManager.load();
 
-		// This waits a single frame, not until loading finishes, because the check is an if rather
-		// than a loop.
-		if(!masterManager.isDone){
+		// Waits until loading finishes.
+		while(!masterManager.isDone){
 			yield return null;
 		}
 		

@@ -11,6 +11,7 @@ public class CalendarSceneController : SceneController
 {
 
     private List<Lotterie> _userStoryLotteries;
+    private Lotterie _loginBonusLotterie;
     private StampBonus _userStampBonus;//ログインボーナスを管理するもの。
 
     private enum View
@@ -194,6 +195,9 @@ public class CalendarSceneController : SceneController
                 () =>
                 {
                     //データ読み込みに失敗
+                    Error error = new Error();
+                    error.messages = new List<string>() { GameTextsAssetManager.getText("error_modal_message_savedata") };
+                    ErrorModalManager.show(error, ERROR_CODE_SAVE_DATA, null, ErrorModalManager.ErrorType.UNEXPECTED);
                 }
             );
         }
@@ -244,7 +248,8 @@ public class CalendarSceneController : SceneController
                             //ミニストーリーが再生されます。
                             _isLoginBonus = true;
                             // Removing it keeps today's stamp out of the calendar until
-                            // playGetStampEffect draws it.
+                            // playGetStampEffect draws it; it is counted again from then on.
+                            _loginBonusLotterie = lotterie;
                             _userStoryLotteries.Remove(lotterie);
                             playMiniStory(lotterie.story);
                         }
@@ -457,6 +462,10 @@ public class CalendarSceneController : SceneController
                 Debug.Log("Unload scene on Login bonus");
                 _calendarManager.playGetStampEffect(_dateNow.Day, story, () =>
                 {
+                    if (_loginBonusLotterie != null)
+                    {
+                        _userStoryLotteries.Add(_loginBonusLotterie);
+                    }
                     //stamp data のsave
                     if (GameManager.gameManager.loginType == GameDefine.LOGIN_TYPE.GUEST)
                     {

@@ -134,6 +134,7 @@ public class GreatManActionManager : MonoBehaviour
 
         foreach (Situation situation in situations)
         {
+            isDone = false;
             List<GreatManAction> actions = null;
 
             //アクションリストを取得
@@ -227,8 +228,8 @@ public class GreatManActionManager : MonoBehaviour
         loader.loadAssets(file,
             (Object[] objects) =>
             {
-                // When objects is null neither callback fires, so the waiting loop in
-                // startLoadVoices never finishes.
+                // A null array is reported as no clip, so the waiting loop in startLoadVoices
+                // goes on.
                 if (objects != null)
                 {
                     clip = (AudioClip)objects[0];
@@ -243,6 +244,10 @@ public class GreatManActionManager : MonoBehaviour
                         if (onDone != null)
                             onDone(null);
                     }
+                }
+                else if (onDone != null)
+                {
+                    onDone(null);
                 }
             },
 

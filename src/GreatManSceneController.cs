@@ -223,6 +223,7 @@ public class GreatManSceneController : SceneController
 		}
 
 		// 偉人生成
+		int downloadedNum = 0;
 		for( int i = 0; i < _greatManInfos.Count; i++ )
 		{
 			GameObject greatManContainer = new GameObject( "GreatManContainer");
@@ -239,6 +240,7 @@ public class GreatManSceneController : SceneController
 
 			Debug.Log(fileName);
 
+			bool isDownloaded = false;
 			greatMan.init(
 				fileName,
 				"Main",
@@ -254,11 +256,12 @@ public class GreatManSceneController : SceneController
 					Debug.Log(progress);
 					if(progress > 0 && cacheNum > 0){
 						
-						// Progress is (loop index + fraction) / number of uncached bundles, e.g.
-						// index 1 at 0.5 with 4 uncached gives 0.375. It is only reported once
-						// something needs downloading, so a fully cached set never divides by
-						// zero.
-						Loading.updateProgress( (i + progress) / cacheNum );
+						// Progress is (bundles downloaded so far + fraction) / number of uncached
+						// bundles, e.g. one done and the next at 0.5 with 4 uncached gives 0.375.
+						// It is only reported once something needs downloading, so a fully cached
+						// set never divides by zero.
+						isDownloaded = true;
+						Loading.updateProgress( (downloadedNum + progress) / cacheNum );
 					}
 				},
 				delegate{
@@ -280,6 +283,7 @@ public class GreatManSceneController : SceneController
 			while(_greatMans[i] == null){
 				yield return null;
 			}
+			if(isDownloaded) downloadedNum++;
 			_greatMans[i].isMouthControl = false;
 			_greatMans[i].draw();
 			_greatMans[i].startMotion("idle", false, false);
@@ -483,6 +487,8 @@ public class GreatManSceneController : SceneController
 	// 決定ボタンタッチ時のハンドラ
 	private void onClickDecideSelectBtn()
 	{
+		// Ignored while a slide is still running, as its completion changes the shown model.
+		if (_isMove) return;
 		if (GameManager.gameManager.loginType == GameDefine.LOGIN_TYPE.GUEST) {
 			// ゲストの場合
 			SaveDataManager.load<Guest>(
@@ -567,9 +573,15 @@ public class GreatManSceneController : SceneController
 							loadScene("Announce", new Dictionary<string, string>{ {"onLogin", "true"}, {"loginDate", results.core.server_datetime} });
 						},
 							delegate{
+							ErrorModalManager.show(new Error(){
+								messages = new List<string>{GameTextsAssetManager.getText("error_modal_message_savedata")}
+							}, 901001, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
 						});
 						
 					}, delegate {
+						ErrorModalManager.show(new Error(){
+							messages = new List<string>{GameTextsAssetManager.getText("error_modal_message_savedata")}
+						}, 901001, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
 					});
 					
 				}, delegate(Results results) {
@@ -618,6 +630,7 @@ public class GreatManSceneController : SceneController
 	// キャンセルボタンタッチ時のハンドラ
 	private void onClickCancelSelectBtn()
 	{	
+		if (_isMove) return;
 		changeMode (Mode.DEFAULT);
 	}
 
@@ -809,9 +822,8 @@ public class GreatManSceneController : SceneController
 					Debug.Log ("RIGHT : " + nextUrl);
 					_storiesView.pager.setButtonInterractable(Pager.Side.RIGHT, true);
 					_storiesView.pager.onClickRightBtn = delegate{
-						// Page links pass 0 for the character index, so updateContents gets index
-						// 0 for every page after the first, whatever character was being browsed.
-						updateStorieViewContent(0, nextUrl, null);
+						// Page links keep the character being browsed.
+						updateStorieViewContent(greatManNo, nextUrl, null);
 					};
 				}
 				
@@ -822,7 +834,7 @@ public class GreatManSceneController : SceneController
 					Debug.Log (prevUrl);
 					_storiesView.pager.setButtonInterractable(Pager.Side.LEFT, true);
 					_storiesView.pager.onClickLeftBtn = delegate{
-						updateStorieViewContent(0, prevUrl, null);
+						updateStorieViewContent(greatManNo, prevUrl, null);
 					};
 				}
 				

@@ -79,7 +79,8 @@ public class RewardManager : MonoBehaviour {
 		SaveData.SaveDataManager.load<SaveData.UserData>( "user_data",
 			( object obj ) => {
 				// セーブしたユーザーデータの読込成功時
-				_userData = (SaveData.UserData)obj;
+				// With no save yet, the bonuses are recorded in new user data.
+				_userData = (SaveData.UserData)obj ?? new SaveData.UserData();
 				isDoneDataLoad = true;
 			},
 			() => {
@@ -137,7 +138,7 @@ public class RewardManager : MonoBehaviour {
 			return;
 		}
 
-		if(_userData == null) {
+		if(_userData.last_obtained_bonus == null) {
 			showStampBonusModal( onDone );
 		} else {
 			// An empty last_obtained_bonus list means no stamp was recorded yet, so the modal is
@@ -179,7 +180,7 @@ public class RewardManager : MonoBehaviour {
 		// so the recursion ends when the list is empty.
 		var bonus = _continuousSigninBonus[0];
 		// Already-claimed condition ids are dropped without showing a modal.
-		if(_userData.obtained_continuous_signin_bonus_ids.FindIndex(id => id == bonus.condition_id) > -1) {
+		if(_userData.obtained_continuous_signin_bonus_ids != null && _userData.obtained_continuous_signin_bonus_ids.FindIndex(id => id == bonus.condition_id) > -1) {
 			_continuousSigninBonus.Remove( bonus );
 			this.remunerateContinuousSigninBonus( onDone );
 			return;
@@ -217,7 +218,7 @@ public class RewardManager : MonoBehaviour {
 
 		// Same head-and-recurse pattern as the consecutive bonus, keyed on condition_id.
 		var bonus = _extraBonus[0];
-		if(_userData.obtained_extra_bonus_ids.FindIndex(id => id == bonus.condition_id) > -1) {
+		if(_userData.obtained_extra_bonus_ids != null && _userData.obtained_extra_bonus_ids.FindIndex(id => id == bonus.condition_id) > -1) {
 			_extraBonus.Remove( bonus );
 			this.remunerateExtraBonus( onDone );
 			return;

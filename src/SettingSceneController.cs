@@ -102,23 +102,25 @@ public class SettingSceneController : SceneController {
 		//SEのスライダーの設定
 		_seSlider = Content.FindChild("SE/Slider").GetComponent<SliderManager>();
 		// Volume is applied and saved only on release, so dragging does not write to storage; the
-		// input filter blocks other taps until the save finishes.
+		// input filter blocks other taps until the save finishes. A release before setCurrentSettings
+		// has finished is ignored, as there are no saved settings to change yet.
 		_seSlider.onUp = () => {
+			if (_currentSettings == null) return;
 			InertFilter.show(canvas, true);
 			Debug.Log("SE volume : " + _seSlider.value);
 			// Settings is a reference type, so this edits _currentSettings itself; the failure
-			// branch below then reads the new value, not the old one.
+			// branch below puts the old value back first.
 			SaveData.Settings settings = _currentSettings;
+			float prevVolume = settings.se_volume;
 			settings.se_volume = _seSlider.value;
 			SaveData.SaveDataManager.save(settings, "settings", () => {
-				// Until setCurrentSettings has finished, _currentSettings is still null, and a
-				// slider released before then would fail here and at the copy above.
 				_currentSettings.se_volume = _seSlider.value;
 				SoundEffectManager.setVolume(_seSlider.value);
 				SoundEffectManager.play(GameDefine.SE_FILE_NAME.push);
 				InertFilter.hide();
 			}, () => {
 				//戻す
+				settings.se_volume = prevVolume;
 				SoundEffectManager.setVolume(_currentSettings.se_volume);
 				InertFilter.hide();
 			});
@@ -133,6 +135,7 @@ public class SettingSceneController : SceneController {
 		});
 
 		_bgmSlider.onUp = () => {
+			if (_currentSettings == null) return;
 			InertFilter.show(canvas, true);
 			Debug.Log("BGM volume : " + _bgmSlider.value);
 		
@@ -140,6 +143,7 @@ public class SettingSceneController : SceneController {
 
 			Debug.Log("settings : " + settings);
 
+			float prevVolume = settings.bgm_volume;
 			settings.bgm_volume = _bgmSlider.value;
 			SaveData.SaveDataManager.save(settings, "settings", () => {
 				_currentSettings.bgm_volume = _bgmSlider.value;
@@ -147,6 +151,7 @@ public class SettingSceneController : SceneController {
 				InertFilter.hide();
 			}, () => {
 				//戻す
+				settings.bgm_volume = prevVolume;
 				BgmManager.setVolume(_currentSettings.bgm_volume);
 				InertFilter.hide();
 			});
@@ -156,6 +161,7 @@ public class SettingSceneController : SceneController {
 		_voiceSlider = Content.FindChild ("Voice/Slider").GetComponent<SliderManager> ();
 
 		_voiceSlider.onUp = () => {
+			if (_currentSettings == null) return;
 			InertFilter.show(canvas, true);
 			Debug.Log ("Voice volume : " + _voiceSlider.value);
 
@@ -163,6 +169,7 @@ public class SettingSceneController : SceneController {
 
 			Debug.Log("settings : " + settings);
 			
+			float prevVolume = settings.voice_volume;
 			settings.voice_volume = _voiceSlider.value;
 			SaveData.SaveDataManager.save(settings, "settings", () => {
 				_currentSettings.voice_volume = _voiceSlider.value;
@@ -170,6 +177,7 @@ public class SettingSceneController : SceneController {
 				InertFilter.hide ();
 			}, () => {
 				//戻す
+				settings.voice_volume = prevVolume;
 				GreatManActionManager.setVolume (_currentSettings.voice_volume);
 				InertFilter.hide ();
 			} );

@@ -194,6 +194,8 @@ public class StoryViewer : MonoBehaviour {
 			onComplete(imgPath);
 		}, () => {
 			Debug.Log ("キャプチャ失敗");
+			// Without a screenshot, the pause modal still lets the player resume or quit.
+			showPauseModal();
 		});
 	}
 

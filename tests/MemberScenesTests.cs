@@ -72,6 +72,7 @@ public class MemberScenesTests
             World.Click("Canvas/StoriesView/Contents/Pager/RightButton");
             Assert.True(World.RunUntil(() => World.Text("Canvas/StoriesView/Contents/Pager/Text") == "2 / 2"));
             Assert.False(Host.Find("Canvas/StoriesView/Contents/Pager/RightButton").GetComponent<Button>().interactable);
+            Assert.Equal("ナイチンゲール", World.Text("Canvas/StoriesView/Contents/GreatManIconPanel/GreatManName"));
             World.Run(0.1f);
             StoryIcon icon = Host.Find("Canvas/StoriesView/Contents/IconsScrollView/Viewport/Content").GetComponentsInChildren<StoryIcon>().Single();
             Host.Click(icon.gameObject);
@@ -139,7 +140,11 @@ public class MemberScenesTests
         using (Server server = new Server(world))
         {
             MemberTests.SignedIn("Setting");
+            // A release before the settings are read changes nothing and leaves no filter.
+            Slider("SE").OnPointerUp(new PointerEventData());
             Assert.True(World.RunUntil(() => Slider("BGM").value > 0));
+            World.Run(0.1f);
+            Assert.Null(Object.FindObjectOfType<InertFilter>());
             Assert.Equal(new[] { true, false, true }, new[] { On("PushAnnounce", "OnButton"), On("PushOnApply", "OnButton"), On("PushOnApproved", "OnButton") });
             Assert.True(On("PushOnApply", "OffButton"));
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using SaveData;
 using UnityEngine;
@@ -145,6 +146,13 @@ public class MemberTests
             Assert.Equal(new[] { 21 }, saved.obtained_continuous_signin_bonus_ids);
             Assert.Equal(new[] { 31 }, saved.obtained_extra_bonus_ids);
 
+            // Today's stamp counts in the reward view.
+            World.Click(Footer + "ButtonRed(Clone)");
+            World.Run(1f);
+            World.Click("Canvas/MainView/ShowRewardViewButton");
+            Assert.True(World.RunUntil(() => World.Active("Canvas/RewardView/MainView")));
+            Assert.Equal("獲得スタンプ数：3", World.Text("Canvas/RewardView/MainView/ObtainedStampNum"));
+
             // Signing in again the same day: no story, and no bonus twice.
             UnityEngine.SceneManagement.SceneManager.LoadScene("Calendar");
             Assert.True(World.RunUntil(() => World.Scene == "Calendar" && World.Active(Dates)));
@@ -152,6 +160,25 @@ public class MemberTests
             Assert.Null(Host.Find("/PelnorixEngine"));
             Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectOfType<RewardManager>() == null));
             Assert.Null(Host.Find("Canvas/Modal(Clone)"));
+
+            // With no user data saved, each bonus is still paid and recorded.
+            File.Delete(Application.persistentDataPath + "/save_data/user_data.json");
+            string signIn = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "answers", "sp", "v1", "session", "sign_in.json"));
+            RewardManager rewards = RewardManager.create();
+            rewards.init(JsonUtility.FromJson<JsonDeserialization.Results>(signIn).success);
+            bool paid = false;
+            rewards.remunerate(() => paid = true);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(World.RunUntil(() => Host.Find(Footer + "ButtonGreen(Clone)") != null));
+                World.Run(0.5f);
+                World.Click(Footer + "ButtonGreen(Clone)");
+            }
+            Assert.True(World.RunUntil(() => paid));
+            saved = World.Load<UserData>("user_data");
+            Assert.Equal(11, saved.last_obtained_bonus.bonus[0].id);
+            Assert.Equal(new[] { 21 }, saved.obtained_continuous_signin_bonus_ids);
+            Assert.Equal(new[] { 31 }, saved.obtained_extra_bonus_ids);
             World.NoErrors();
         }
     }
