@@ -1,7 +1,7 @@
 using UnityEngine;
 public class Live2dTimeManager : MonoBehaviour {
 	bool _isPause;
-	long _deltaTime;
+	double _deltaTime;
 
 	public bool isPause{
 		get{
@@ -24,11 +24,11 @@ public class Live2dTimeManager : MonoBehaviour {
 	/// </summary>
 	void Update () {
 		if(!_isPause){
-			// Converts seconds to whole milliseconds; at 60 fps each frame adds 16 ms, not 16.67,
-			// so the truncation adds up.
-			_deltaTime += (long)(Time.deltaTime * 1000);
+			// Sums milliseconds with their fractions, so 60 fps adds 16.67 ms a frame; only the
+			// time pushed is cut to whole milliseconds.
+			_deltaTime += Time.deltaTime * 1000;
 		}
-		live2d.UtSystem.setUserTimeMSec(_deltaTime);
+		live2d.UtSystem.setUserTimeMSec((long)_deltaTime);
 	}
 
 	public void pause(){

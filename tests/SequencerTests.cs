@@ -81,7 +81,8 @@ public class SequencerTests
                 C("canvas_show", "enabled", true),
                 C("name_area", "name", "ch0001,ルートヴィヒ"),
                 C("text", "text", "こんにちは、世界の皆さん"), C("r"), C("text", "text", "二行目"), C("l"),
-                C("cm"), C("name_area", "name", "ナレーション"), C("text", "text", "終"), C("l"), C("msg_window_hide") }));
+                C("cm"), C("name_area", "name", "ナレーション"), C("text", "text", "終"), C("l"),
+                C("text", "text", "わりまで読んでくださってありがとうございました"), C("l"), C("msg_window_hide") }));
 
             Assert.True(World.RunUntil(() => Text("TextName") == "ルートヴィヒ"));
             Assert.True(World.RunUntil(() => Text("TextMessage1").Length > 0));
@@ -97,6 +98,11 @@ public class SequencerTests
             Assert.True(World.TapUntil(() => Text("TextMessage1") == "終"));
             Assert.Equal(string.Empty, Text("TextMessage2"));
             Assert.Equal("ナレーション", Text("TextName"));
+            // Text added to a line and skipped stands after what the line held.
+            Assert.True(World.TapUntil(() => Text("TextMessage1").Length > 1));
+            Host.Tap();
+            World.Run(0.3f);
+            Assert.Equal("終わりまで読んでくださってありがとうございました", Text("TextMessage1"));
             Assert.True(World.TapUntil(() => finished));
             Assert.False(Host.Find("/PelnorixEngine") != null && Host.Find("/PelnorixEngine/Canvas").activeSelf);
             World.NoErrors();
@@ -110,7 +116,7 @@ public class SequencerTests
         {
             string sub = Scenario(new[] {
                 C("label", "name", "say"), C("name_area", "name", "?@1?", "name_type_of", 0L),
-                C("wait", "time", "?@2?", "time_type_of", 1L), C("text", "text", "?@3?", "text_type_of", 0L), C("subroutine_end") });
+                C("wait", "time", "?@2", "time_type_of", 1L), C("text", "text", "?@3?", "text_type_of", 0L), C("subroutine_end") });
             Play(world, Scenario(new[] {
                 C("canvas_show", "enabled", true), C("engine_init_subroutine", "storage", "sub.alsj"),
                 C("subroutine", "target", "say", "p1", "ガリレオ", "p2", "300", "p3", "呼ばれた"),
@@ -143,7 +149,7 @@ public class SequencerTests
                 C("overlap_fadein", "color", "ff0000", "time", 200L),
                 C("quake", "count", 2L, "time", 200L, "hmax", 10L, "vmax", 10L, "wait", false),
                 C("wait", "time", 300L),
-                C("overlap_fadeout", "time", 200L), C("l") },
+                C("overlap_fadeout", "time", 200L), C("bg"), C("l") },
                 Pre("img_bg", "bg01.png", "bg01")));
 
             Assert.True(World.RunUntil(() => Host.Find("/PelnorixEngine/ViewBG/DataFix") != null));
@@ -175,8 +181,9 @@ public class SequencerTests
                 C("name_area", "name", "ch0003"), C("l"),
                 C("cc_z", "name", "ch0003", "zindex", 5L), C("cc_bright", "value", 100L),
                 C("cc_move_x", "name", "ch0003", "center_offset_x", 40L, "time", 200L, "ease", "qdo"),
-                C("l2d_chara_hide", "name", "ch0003", "time", 100L), C("l") },
-                Pre("char_live2d", "ch0003_0001.bin", "ch0003")));
+                C("l2d_chara_hide", "name", "ch0003", "time", 100L), C("l"),
+                C("cc_move_x", "name", "ch0003", "center_offset_x", 0L, "time", 100L), C("cc_move_x", "name", "ch0009", "center_offset_x", 0L), C("l") },
+                Pre("char_live2d", "ch0003_0001.bin", "ch0003"), Pre("char_live2d", "ch0003_0001.bin", "ch0003")));
 
             Assert.True(World.RunUntil(() => Text("TextName") == "ガリレオ"));
             Assert.True(World.Logged("XXX Error. L2D_CHARA_MOTION キャラクタデータ（MdlCharacterLive2D）取得失敗 name=ch0003"));
@@ -189,6 +196,10 @@ public class SequencerTests
             Assert.True(World.RunUntil(() => !Host.Find("/PelnorixEngine/Live2D Root/ch0003").activeSelf));
             Assert.Equal(360f, sprite.localPosition.x);
             Assert.Equal(new Color(1, 1, 1, 1), sprite.GetComponent<MeshRenderer>().material.GetColor("_Color"));
+            // A model preloaded twice is made once; a move without ease is linear, and one of a
+            // character not shown ends at once.
+            Assert.Single(Host.Find("/PelnorixEngine/Live2D Root").GetComponentsInChildren<GreatMan>(true));
+            Assert.True(World.TapUntil(() => sprite.localPosition.x == 320f));
             Assert.True(World.TapUntil(() => finished));
             World.NoErrors();
         }

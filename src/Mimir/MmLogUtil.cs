@@ -10,9 +10,11 @@ namespace Mimir
         private static void stfprvLog(string i_Msg)
         {
             // Writes to Android logcat with tag UnityApp at info level. It needs the Android Java
-            // runtime.
-            AndroidJavaClass _Log = new AndroidJavaClass("android.util.Log");
-            _Log.CallStatic<int>("i", "UnityApp", i_Msg);
+            // runtime. The class handle is released after each call.
+            using (AndroidJavaClass _Log = new AndroidJavaClass("android.util.Log"))
+            {
+                _Log.CallStatic<int>("i", "UnityApp", i_Msg);
+            }
         }
 
         /// <summary>

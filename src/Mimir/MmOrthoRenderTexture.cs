@@ -49,7 +49,12 @@ namespace Mimir
         /// </summary>
         public sealed override void Release()
         {
-            MmObjectUtil.stfSafeDestroy(ref m_RndTexture);
+            // The texture goes back to the temporary pool it came from.
+            if (null != m_RndTexture)
+            {
+                RenderTexture.ReleaseTemporary(m_RndTexture);
+                m_RndTexture = null;
+            }
 
             base.Release();
         }

@@ -230,11 +230,11 @@ namespace Pelnorix
             string type = i_LoadDataParam.type;
             Boolean result = false;
 
-            // Live2D models are checked by fileName, but prvLoad_CHAR_LIVE2D stores them under
-            // registerName. A duplicate is only skipped when the two names match.
+            // Live2D models are checked by registerName, the key prvLoad_CHAR_LIVE2D stores them
+            // under.
             if ( "char_live2d" == type )
             {
-                if ( true == m_SeqResource.live2dMap.ContainsKey( i_LoadDataParam.fileName ) )
+                if ( true == m_SeqResource.live2dMap.ContainsKey( i_LoadDataParam.registerName ) )
                 {
                     result = true;
                 }

@@ -277,9 +277,11 @@ namespace Pelnorix
                     throw new Exception( "[PelnorixSequencer::prvReplaceFromArgv] 置き換え番号が引数の数より大きい no -> "+iArgNumResult+" 引数の数 -> "+i_vArg.Count+" 元文字列 -> "+i_Src );
                 }
 
-                // Replace swaps every occurrence of the same token at once. The loop ends when no
-                // "?@" remains. An argument that itself contains "?@" is scanned again.
-                sDest = sDest.Replace( "?@"+""+iArgNumResult+"?", i_vArg[iArgNumResult-1] as string );
+                // Replace swaps every occurrence of the token as written, with or without its
+                // closing '?', at once. The loop ends when no "?@" remains. An argument that itself
+                // contains "?@" is scanned again.
+                string       sToken = sDest.Substring( iArgNumStrPos, Math.Min( iArgNumEnd + 1, sDest.Length ) - iArgNumStrPos );
+                sDest = sDest.Replace( sToken, i_vArg[iArgNumResult-1] as string );
             }
 
             return val;
@@ -300,8 +302,8 @@ namespace Pelnorix
 
 
         /// <summary>
-        /// Matching entries are nulled and collected first, then removed after the loop. Removing
-        /// keys while enumerating Keys would invalidate the enumerator.
+        /// Matching entries are collected first, then nulled and removed after the loop. Changing
+        /// the dictionary while enumerating Keys would invalidate the enumerator.
         /// </summary>
         void prvDeleteAsyncEnterFrame( string i_Cmd )
         {
@@ -314,14 +316,12 @@ namespace Pelnorix
                 oEF = m_dicAsyncEnterFrame[ l_ID ];
                 if (i_Cmd == oEF.cmd)
                 {
-                    // Setting a value for an existing key during enumeration is done before
-                    // removal. The removal itself is deferred to the second loop.
-                    m_dicAsyncEnterFrame[ l_ID ] = null;
                     m_work_vAsyncKey.Add( l_ID );
                 }
             }
 
             foreach (uint l_ID in m_work_vAsyncKey) {
+                m_dicAsyncEnterFrame[ l_ID ] = null;
                 m_dicAsyncEnterFrame.Remove( l_ID );
             }
         }
@@ -611,7 +611,7 @@ namespace Pelnorix
                     Dictionary<string, Texture2D>     dicTex = m_ref_SeqResource.imgBGMap;
                     // An unknown storage key, including null, ends the command at once without
                     // changing the background.
-                    if (dicTex.ContainsKey( sStorageName )) {
+                    if (null != sStorageName && dicTex.ContainsKey( sStorageName )) {
                         m_RunningWork.GetViewBG().Change( dicTex[sStorageName], sMethodName, lUseTime );
 
                         io_EFParam.workExecRunCount = 20;
@@ -706,9 +706,8 @@ namespace Pelnorix
             }
 
             Func<float, float> res = null;
-            // A null name makes ContainsKey throw ArgumentNullException. Callers that omit "ease"
-            // reach this with null.
-            if (mst_dicEasingMap.ContainsKey( i_Ease )) {
+            // Callers that omit "ease" reach this with null, which falls back to linear.
+            if (null != i_Ease && mst_dicEasingMap.ContainsKey( i_Ease )) {
                 res = mst_dicEasingMap[ i_Ease ];
             } else {
                 res = KcEaseLinear.stfEaseNone;
@@ -753,6 +752,11 @@ namespace Pelnorix
         /// </summary>
         bool prvPPCC_ExecEasing( EasingParam i_EasingParam )
         {
+            // A character not shown gives a param without a body; the move then ends at once.
+            if (null == i_EasingParam.body) {
+                return false;
+            }
+
             long    lNowMS = KcTimeUtil.stfGetNowMS();
             long    lDiffMS = lNowMS - i_EasingParam.beginTimeMS;
 

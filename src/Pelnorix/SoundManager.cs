@@ -90,9 +90,9 @@ namespace Pelnorix
             asrc.volume = playVolume;
             asrc.Play();
 
-            // maxVolume holds the already scaled volume, so a later update multiplies the master
-            // volume in again.
-            this.m_dicPlayingMap[playID] = new PlayClipParam(go, playVolume);
+            // maxVolume holds the max volume rate alone, so a later update multiplies in the master
+            // volume in force then.
+            this.m_dicPlayingMap[playID] = new PlayClipParam(go, i_MaxVolume / 100f);
 
             /* PlayIDを返却 */
             return playID;
@@ -137,8 +137,8 @@ namespace Pelnorix
             foreach (System.UInt32 id in this.m_work_vPlayID)
             {
                 asrc = this.m_dicPlayingMap[id].goBody.GetComponent<AudioSource>();
-                // The new volume is the stored play volume times the rate, not the raw max volume
-                // times the rate.
+                // The new volume is the stored max volume rate times the given volume: a master
+                // volume, or the master times a fade rate.
                 asrc.volume = this.m_dicPlayingMap[id].maxVolume * i_VolumeRate;
             }
         }
@@ -285,7 +285,7 @@ namespace Pelnorix
         {
             // Unlike the master setters, this changes the playing BGM volume without storing the
             // rate, so new BGM still uses the master volume.
-            prvUpdateVolume(GO_NAME_PREFIX_BGM, i_Volume);
+            prvUpdateVolume(GO_NAME_PREFIX_BGM, this.m_MasterVolumeBGM * i_Volume);
         }
 
         /* ----------------------------------------------------------------- */

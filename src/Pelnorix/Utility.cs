@@ -30,9 +30,8 @@ namespace Pelnorix
 
             if (null != i_Parent)
             {
-                // SetParent keeps the world position by default, so the local z set above only
-                // holds if the parent sits at the origin.
-                goBody.transform.SetParent(i_Parent.transform);
+                // The local position set above is kept under the parent.
+                goBody.transform.SetParent(i_Parent.transform, false);
             }
 
 

@@ -62,6 +62,7 @@ namespace UnityEngine
         {
             return new RenderTexture { width = width, height = height };
         }
+        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public class Sprite : Object

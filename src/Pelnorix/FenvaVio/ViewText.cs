@@ -397,9 +397,9 @@ namespace Pelnorix.FenvaVio
             if (IsRunning())
             {
                 UnityEngine.UI.Text reftxt = m_vTextField[m_CurrentLineIndex];
-                // This replaces the whole current line with the full text, so anything already on
-                // that line before this AddText is lost.
-                reftxt.text = this.m_AddTextParam.text;
+                // The part not yet revealed is appended, so what the line held before this AddText
+                // stays.
+                reftxt.text = reftxt.text + this.m_AddTextParam.text.Substring(this.m_AddTextParam.index);
 
                 // Clearing the delegate ends the reveal, so m_CurrentAddWord keeps the last
                 // character that was revealed.
