@@ -264,8 +264,8 @@ public class DebugManager : MonoBehaviour
 				File.Delete(path);
 			}
 
-	        // Non-recursive, so it throws if save_data contains subfolders.
-	        Directory.Delete(persistanDir, false);
+			// Non-recursive, so it throws if save_data contains subfolders.
+			Directory.Delete(persistanDir, false);
 		}
         
 
