@@ -65,11 +65,11 @@ public class ApiAccessor : MonoBehaviour {
 
 			JsonDeserialization.Results results = JsonUtility.FromJson<JsonDeserialization.Results>(result);
 			int code = results.core.status;
-			if(code == 200001){
+			if(code == GameDefine.API_STATUS_CODE_SUCCESS){
 				updateGameManagerVariable(results.core, url);
 				onSuccess(results);
 			}
-			else if(code == 200003){
+			else if(code == GameDefine.API_STATUS_CODE_MASTER_OLD){
 
 				onError(results);
 
@@ -97,7 +97,7 @@ public class ApiAccessor : MonoBehaviour {
 				jsonResult.errors = new JsonDeserialization.Error();
 				jsonResult.errors.messages = new List<string>(){ GameTextsAssetManager.getText("error_modal_message_unexpected_retry") };
 				jsonResult.core = new JsonDeserialization.Core();
-				jsonResult.core.status = 900000;
+				jsonResult.core.status = GameDefine.ERROR_INTERNET_NOT_REACHABLE;
 				onError(jsonResult);
 
 				accessor.endAccess();
@@ -157,7 +157,7 @@ public class ApiAccessor : MonoBehaviour {
 			}
 
 			//アプリバージョン情報
-			string latestAppVersion = "1.0.2";
+			string latestAppVersion = GameDefine.APP_VERSION;
 			//リクエストパラメータ
 			string latestMasterUnixtime = GameManager.gameManager.latestMasterUnixtime;
 			requestParams.Add ("os", osType);
@@ -361,7 +361,7 @@ public class ApiAccessor : MonoBehaviour {
 			//接続経過時間をチェック
 			_deltaTime = (float)(System.DateTime.Now - _startTime).TotalMilliseconds;
 			Debug.Log ("接続経過時間 : " + _deltaTime + "ms");
-			if (_deltaTime > 30000f) {
+			if (_deltaTime > GameDefine.TIMEOUT_TIME) {
 				_isTimeOut = true;
 				if (_onError != null) {
 					_onError (null);

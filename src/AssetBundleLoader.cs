@@ -216,9 +216,7 @@ public class AssetBundleLoader : MonoBehaviour {
 	}
 
 	private void endLoad(){
-		GameObject gameObject = this.gameObject;
-		Destroy(gameObject);
-		gameObject = null;
+		Destroy(this.gameObject);
 	}
 
 	/// <summary>
@@ -289,7 +287,7 @@ public class AssetBundleLoader : MonoBehaviour {
 		JsonDeserialization.Error errors = new JsonDeserialization.Error ();
 		errors.messages = new List<string> (){ GameTextsAssetManager.getText("error_modal_message_unexpected_retry") };
 		// The modal uses status 900000, the same value ApiAccessor uses for unexpected errors.
-		ErrorModalManager.show (errors, 900000, () => {
+		ErrorModalManager.show (errors, GameDefine.ERROR_INTERNET_NOT_REACHABLE, () => {
 			retryAction.Invoke();
 			return;
 		}, ErrorModalManager.ErrorType.UNEXPECTED_WITH_RETRY);

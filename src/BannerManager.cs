@@ -87,7 +87,7 @@ public class BannerManager : MonoBehaviour {
 				yield break;
 			}
 			// UIを置き替え
-			Sprite sprite = Sprite.Create (texture, new Rect(0, 0, 640, 130), Vector2.zero);
+			Sprite sprite = Sprite.Create (texture, new Rect(0, 0, GameDefine.BANNER_SIZE_WIDTH, GameDefine.BANNER_SIZE_HEIGHT), Vector2.zero);
 			_image.sprite = sprite;
 		}
 	}

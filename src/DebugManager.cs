@@ -103,7 +103,7 @@ public class DebugManager : MonoBehaviour
         {
             Error error = new Error();
             error.messages = new List<string>() { "エラー" };
-            ErrorModalManager.show(error, 999999, () =>
+            ErrorModalManager.show(error, GameDefine.ERROR_CODE_OTHERS, () =>
             {
                 return;
             }, ErrorModalManager.ErrorType.UNEXPECTED);

@@ -64,7 +64,7 @@ public class GpsChecker : MonoBehaviour
             System.DateTime startTime = System.DateTime.Now;
             // Polls once a second; elapsed time is measured from wall clock, so 30000 ms means
             // about thirty polls.
-            while (Input.location.status == LocationServiceStatus.Initializing && deltaTime < 30000)
+            while (Input.location.status == LocationServiceStatus.Initializing && deltaTime < GameDefine.TIMEOUT_TIME)
             {
                 yield return new WaitForSeconds(1);
                 deltaTime = (float)(System.DateTime.Now - startTime).TotalMilliseconds;
@@ -72,7 +72,7 @@ public class GpsChecker : MonoBehaviour
 
                 // On timeout and failure the service is stopped and this object is destroyed, as on
                 // the disabled and success paths.
-                if(deltaTime >= 30000)
+                if(deltaTime >= GameDefine.TIMEOUT_TIME)
                 {
                     Debug.Log("GPS取得タイムアウト");
                     if (_onError != null)

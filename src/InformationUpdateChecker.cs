@@ -21,7 +21,7 @@ public class InformationUpdateChecker : MonoBehaviour
   public static InformationUpdateChecker create()
 	{
     GameObject obj = new GameObject("InformationUpdateChecker");
-    InformationUpdateChecker ins = obj.AddComponent<InformationUpdateChecker>() as InformationUpdateChecker;
+    InformationUpdateChecker ins = obj.AddComponent<InformationUpdateChecker>();
 		return ins;
 	}
 

@@ -67,7 +67,7 @@ public class Login : MonoBehaviour {
 								errorResults.core = new JsonDeserialization.Core() ;
 								// Client-side status used for both the load and save failures,
 								// with the same message.
-								errorResults.core.status = 901001;
+								errorResults.core.status = GameDefine.ERROR_CODE_SAVE_DATA;
 								errorResults.errors = new JsonDeserialization.Error();
 								errorResults.errors.messages = new List<string>() {
 									"データの取得もしくは保存に失敗しました。"
@@ -79,7 +79,7 @@ public class Login : MonoBehaviour {
 					, () => {
 						var errorResults = new JsonDeserialization.Results() ;
 						errorResults.core = new JsonDeserialization.Core() ;
-						errorResults.core.status = 901001;
+						errorResults.core.status = GameDefine.ERROR_CODE_SAVE_DATA;
 						errorResults.errors = new JsonDeserialization.Error();
 						errorResults.errors.messages = new List<string>() {
 							"データの取得もしくは保存に失敗しました。"

@@ -119,7 +119,7 @@ public class MasterDataManager : MonoBehaviour
                 Debug.Log("ERROR : " + www.error);
                 _error = new Results();
                 _error.core = new Core();
-                _error.core.status = 900001;
+                _error.core.status = GameDefine.ERROR_CODE_NO_MASTER;
                 _error.errors = new Error();
                 _error.errors.messages = new List<string>()
                 {
@@ -145,7 +145,7 @@ public class MasterDataManager : MonoBehaviour
                     Debug.Log("Json Error : " + e.Message);
                     _error = new Results();
                     _error.core = new Core();
-                    _error.core.status = 900001;
+                    _error.core.status = GameDefine.ERROR_CODE_NO_MASTER;
                     _error.errors = new Error();
                     _error.errors.messages = new List<string>()
                     {
@@ -164,7 +164,7 @@ public class MasterDataManager : MonoBehaviour
             {
                 _error = new Results();
                 _error.core = new Core();
-                _error.core.status = 900001;
+                _error.core.status = GameDefine.ERROR_CODE_NO_MASTER;
                 _error.errors = new Error();
                 _error.errors.messages = new List<string>()
                 {

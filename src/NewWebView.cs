@@ -197,7 +197,7 @@ public class NewWebView : MonoBehaviour {
         _webViewObject.SetVisibility(false);
 
         iTween.MoveTo(_uiObject, iTween.Hash(
-			"position", new Vector3(0, -1136, 0),
+			"position", new Vector3(0, -GameDefine.PREFERENCE_RESOLUTION_HEIGHT, 0),
 			"islocal", true,
 			"time", 0.5f,
 			"oncompletetarget", gameObject,

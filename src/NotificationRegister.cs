@@ -110,7 +110,7 @@ public class NotificationRegister : MonoBehaviour {
 		ApiAccessor.request("user/update_device_token", 
 			param,
 			(JsonDeserialization.Results results) => {
-			if ( results.core.status == 200001 ) {
+			if ( results.core.status == GameDefine.API_STATUS_CODE_SUCCESS ) {
 				if ( results.success.result == "ok" ) {
 					Debug.Log("トークン送信完了");
 				} else {

@@ -59,7 +59,7 @@ public class ResourcesManager : MonoBehaviour
                 {
                     "予期しないエラーが発生しました。"
                 };
-                ErrorModalManager.show(error, 900002, null, ErrorModalManager.ErrorType.UNEXPECTED);
+                ErrorModalManager.show(error, GameDefine.ERROR_CODE_NO_RESOURCES_JSON, null, ErrorModalManager.ErrorType.UNEXPECTED);
                 return;
 			}
 
@@ -374,7 +374,7 @@ public class ResourcesManager : MonoBehaviour
 					// Example: 4 bundles to download, 1 already done, the current one at 0.5 gives
 					// (0.5 + 1) / 4 = 0.375. _downLoadNum is at least 1 whenever this runs,
 					// because only non-cached bundles reach it.
-					_progress = ((float)progress + (float)_downLoadedNum) / (float)_downLoadNum;
+					_progress = (progress + _downLoadedNum) / _downLoadNum;
 					Debug.Log("Progress : " + info.file + " : " + _progress);
 				}
 
@@ -387,7 +387,7 @@ public class ResourcesManager : MonoBehaviour
                 {
                     GameTextsAssetManager.getText("error_modal_message_unexpected_with_backtotitle")
                 };
-                ErrorModalManager.show(error, 904000, null, ErrorModalManager.ErrorType.UNEXPECTED);
+                ErrorModalManager.show(error, GameDefine.ERROR_CODE_NO_ASSET_BUNDLE, null, ErrorModalManager.ErrorType.UNEXPECTED);
                 StopCoroutine(_loadAssetsCoroutine);
                 _isError = true;
                 Destroy(manager);
@@ -431,7 +431,7 @@ public class ResourcesManager : MonoBehaviour
 			if (!isSetTextAsset)
 			{
 				isError = true;
-				errorCode = 904001;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_STRINGTABLE;
 				errorStr = "ストリングテーブルアセットバンドル取得エラー";
 			}
 			else
@@ -450,7 +450,7 @@ public class ResourcesManager : MonoBehaviour
 			if (objects == null)
 			{
 				isError = true;
-				errorCode = 904003;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_GREATMAN_ICON;
 				errorStr = "偉人アイコンアセットバンドル取得エラー";
 			}
 			else
@@ -466,7 +466,7 @@ public class ResourcesManager : MonoBehaviour
 			if (objects == null)
 			{
 				isError = true;
-				errorCode = 904004;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_GREATMAN_PROFILE;
 				errorStr = "偉人プロフィール画像アセットバンドル取得エラー";
 			}
 			else
@@ -482,7 +482,7 @@ public class ResourcesManager : MonoBehaviour
 			if (objects == null)
 			{
 				isError = true;
-				errorCode = 904005;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_GREATMAN_STAMP;
 				errorStr = "偉人スタンプ画像アセットバンドル取得エラー";
 			}
 			else
@@ -498,7 +498,7 @@ public class ResourcesManager : MonoBehaviour
 			if (objects == null)
 			{
 				isError = true;
-				errorCode = 904007;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_GREATMAN_STORY_THUMBNAIL;
 				errorStr = "偉人ストーリーサムネイルアセットバンドル取得エラー";
 			}
 			else
@@ -545,7 +545,7 @@ public class ResourcesManager : MonoBehaviour
 			if (!isSetTextAsset)
 			{
 				isError = true;
-				errorCode = 904008;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_GREATMAN_CONFIG;
 				errorStr = "偉人設定ファイルアセットバンドル取得エラー";
 			}
 		}
@@ -555,7 +555,7 @@ public class ResourcesManager : MonoBehaviour
 			if (objects == null)
 			{
 				isError = true;
-				errorCode = 904013;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_CALENDAR_EVENT_LABEL;
 				errorStr = "カレンダーイベントラベルアセットバンドル取得エラー";
 			}
 			else
@@ -571,7 +571,7 @@ public class ResourcesManager : MonoBehaviour
 			if (objects == null)
 			{
 				isError = true;
-				errorCode = 904009;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_PC_ITEM;
 				errorStr = "PCアイテムアセットバンドル取得エラー";
 			}
 			else
@@ -586,7 +586,7 @@ public class ResourcesManager : MonoBehaviour
 			if (objects == null)
 			{
 				isError = true;
-				errorCode = 904010;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_UI;
 				errorStr = "UIアセットバンドル取得エラー";
 			}
 			else
@@ -601,7 +601,7 @@ public class ResourcesManager : MonoBehaviour
 			if (objects == null)
 			{
 				isError = true;
-				errorCode = 904011;
+				errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_SE;
 				errorStr = "SEアセットバンドル取得エラー";
 			}
 			else
@@ -616,7 +616,7 @@ public class ResourcesManager : MonoBehaviour
             if (objects == null)
             {
                 isError = true;
-                errorCode = 904012;
+                errorCode = GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_BGM;
                 errorStr = "BGMアセットバンドル取得エラー";
             }
             else

@@ -68,8 +68,8 @@ public class WebView : WebViewObject {
 		RectTransform rt = _canvas.GetComponent<RectTransform>();
 		// Centres a 640x1136 layout in the canvas, e.g. a 640x1236 canvas gives a Y offset of 50
 		// that is added to both top and bottom.
-		float offset_px_X = (rt.sizeDelta.x-640)/2f;
-		float offset_px_Y = (rt.sizeDelta.y-1136)/2f;
+		float offset_px_X = (rt.sizeDelta.x-GameDefine.PREFERENCE_RESOLUTION_WIDTH)/2f;
+		float offset_px_Y = (rt.sizeDelta.y-GameDefine.PREFERENCE_RESOLUTION_HEIGHT)/2f;
 
 		var offset_left = (int)((offset_px_X+left) * GameDefine.scaleFactor);
 		var offset_top = (int)((offset_px_Y+top)* GameDefine.scaleFactor);

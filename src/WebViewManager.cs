@@ -44,8 +44,8 @@ public class WebViewManager : MonoBehaviour {
     public void setViewMargins(int left, int top, int right, int bottom){
 
         RectTransform rt = _canvas.GetComponent<RectTransform>();
-        float offset_px_X = (rt.sizeDelta.x-640)/2f;
-        float offset_px_Y = (rt.sizeDelta.y-1136)/2f;
+        float offset_px_X = (rt.sizeDelta.x-GameDefine.PREFERENCE_RESOLUTION_WIDTH)/2f;
+        float offset_px_Y = (rt.sizeDelta.y-GameDefine.PREFERENCE_RESOLUTION_HEIGHT)/2f;
 
         var offset_left = (int)((offset_px_X+left) * GameDefine.scaleFactor);
         var offset_top = (int)((offset_px_Y+top)* GameDefine.scaleFactor);

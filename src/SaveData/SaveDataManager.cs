@@ -116,7 +116,7 @@ namespace SaveData
 				// セーブデータが不正ならエラーモーダルを表示
 				var err = new JsonDeserialization.Error ();
 				err.messages = new List<string>{ GameTextsAssetManager.getText("error_modal_message_savedata_break") };
-				ErrorModalManager.show(err, 901001, null, ErrorModalManager.ErrorType.UNEXPECTED);
+				ErrorModalManager.show(err, GameDefine.ERROR_CODE_SAVE_DATA, null, ErrorModalManager.ErrorType.UNEXPECTED);
 				return;
             }
 			
