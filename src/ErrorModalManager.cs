@@ -55,13 +55,13 @@ public class ErrorModalManager : ModalManager
         List<string> messages = errors.messages;
         // An outdated master replaces the server's messages with a local text and shows the
         // back-to-title dialog.
-        if (code == 200003) //マスタが古い
+        if (code == GameDefine.API_STATUS_CODE_MASTER_OLD) //マスタが古い
         {
             messages = new List<string>();
             messages.Add(GameTextsAssetManager.getText("error_modal_message_master_old"));
             openUnexpectedErrorModal(canvas, messages, code);
         }
-        else if (code == 900000)
+        else if (code == GameDefine.ERROR_INTERNET_NOT_REACHABLE)
         {
             // 900000 offers retry only when the caller supplied a retry action.
             if (retryAction != null)
@@ -74,43 +74,43 @@ public class ErrorModalManager : ModalManager
             // 500 always shows the local unexpected-error text, whatever the server sent.
             openUnexpectedErrorModal(canvas, new List<string> { GameTextsAssetManager.getText("error_modal_message_unexpected") }, 500);
         }
-        else if (code == 400002) //アプリが古い
+        else if (code == GameDefine.API_STATUS_CODE_ERROR_APP_VERSION) //アプリが古い
         {
             openAppVersionErrorModal(canvas, messages, code, errors.store_url);
         }
-        else if (code == 503001) //メンテナンス
+        else if (code == GameDefine.API_STATUS_CODE_MAINTENANCE_MOBILE) //メンテナンス
         {
             openMaintenanceModal(canvas, messages, code);
         }
-        else if (code == 400001)
+        else if (code == GameDefine.API_STATUS_CODE_ERROR_VALIDATION)
         {
             openDefaultErrorModal(canvas, messages, code);
         }
-        else if (code == 400003)
+        else if (code == GameDefine.API_STATUS_CODE_ERROR_OS_TYPE)
         {
             openUnexpectedErrorModal(canvas, messages, code);
         }
-        else if (code == 401001)
+        else if (code == GameDefine.API_STATUS_CODE_ERROR_LOGIN)
         {
             openUnexpectedErrorModal(canvas, messages, code);
         }
-        else if (code == 403001)
+        else if (code == GameDefine.API_STATUS_CODE_ERROR_EXCHANGE)
         {
             openUnexpectedErrorModal(canvas, messages, code);
         }
-        else if (code == 404001)
+        else if (code == GameDefine.API_STATUS_CODE_ERROR_NOT_EXIST)
         {
             openDefaultErrorModal(canvas, messages, code);
         }
-        else if (code == 503002)
+        else if (code == GameDefine.API_STATUS_CODE_MAINTENANCE_PC)
         {
             openUnexpectedErrorModalWithRetry(canvas, messages, code, retryAction);
         }
-        else if (code == 900001)
+        else if (code == GameDefine.ERROR_CODE_NO_MASTER)
         {
             openUnexpectedErrorModal(canvas, messages, code);
         }
-        else if (code == 901001)
+        else if (code == GameDefine.ERROR_CODE_SAVE_DATA)
         {
             openUnexpectedErrorModal(canvas, messages, code);
         }

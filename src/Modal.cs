@@ -200,13 +200,13 @@ public class Modal : MonoBehaviour {
 		
 		LayoutElement contentLE = _content.GetComponent<LayoutElement>();
 		VerticalLayoutGroup contentBodyVLG = _contentBody.GetComponent<VerticalLayoutGroup>();
-		_contentBody.GetComponent<RectTransform>().sizeDelta = new Vector2(618, contentBodyVLG.preferredHeight);
+		_contentBody.GetComponent<RectTransform>().sizeDelta = new Vector2(GameDefine.MODAL_WIDTH, contentBodyVLG.preferredHeight);
 		contentLE.preferredHeight = contentBodyVLG.preferredHeight;
 
 		// Content taller than 800 is clipped to 800 and vertical scrolling is enabled once opening
 		// finishes.
-		if ( contentLE.preferredHeight > 800 ) {
-			contentLE.preferredHeight = 800;
+		if ( contentLE.preferredHeight > GameDefine.MAX_MODAL_CONTENT_HEIGHT ) {
+			contentLE.preferredHeight = GameDefine.MAX_MODAL_CONTENT_HEIGHT;
 			_scrollable = true;
 		}
 		
@@ -215,7 +215,7 @@ public class Modal : MonoBehaviour {
 			+ contentLE.preferredHeight
 				+ _footer.GetComponent<LayoutElement>().preferredHeight;
 		
-		GetComponent<RectTransform>().sizeDelta = new Vector2(618, bodyHeight);
+		GetComponent<RectTransform>().sizeDelta = new Vector2(GameDefine.MODAL_WIDTH, bodyHeight);
 
 	}
 

@@ -193,7 +193,7 @@ public class OfferListView : MonoBehaviour {
 
 		// The content rect height is set by hand from the sum above, so the scroll range matches
 		// the panels; the width stays fixed at 570.
-		_offerListPanelsRT.sizeDelta = new Vector2( 570, listPanelsContainerPreferredHeight );
+		_offerListPanelsRT.sizeDelta = new Vector2( GameDefine.SCROLLVIEW_CONTENT_WIDTH, listPanelsContainerPreferredHeight );
 	}
 
 	/// <summary>

@@ -38,21 +38,21 @@ public class TermsAndPolicyModalManager : ModalManager {
 				modal.addTextContent(GameTextsAssetManager.getText("scene_title_modal_termsandpolicy_gide"), GameDefine.Color.Main, TextAnchor.MiddleLeft);
 			
 				// These buttons go into the scrolling content rather than the footer grid.
-				Button toubBtn = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/ButtonGreenB"))).GetComponent<Button>();
-				toubBtn.GetComponent<ButtonController>().setText(GameTextsAssetManager.getText("scene_title_modal_termsandpolicy_btn_termsandpolicy"));
-				toubBtn.onClick.AddListener(() => {
+				Button termsBtn = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/ButtonGreenB"))).GetComponent<Button>();
+				termsBtn.GetComponent<ButtonController>().setText(GameTextsAssetManager.getText("scene_title_modal_termsandpolicy_btn_termsandpolicy"));
+				termsBtn.onClick.AddListener(() => {
 					string url = GameTextsAssetManager.getUrl("termsofservice");
 					WebView.open(url, GameTextsAssetManager.getText("termsandpolicytitle"), targetCanvas);
 				});
-				modal.addContent(toubBtn.gameObject);
+				modal.addContent(termsBtn.gameObject);
 			
-				Button privbBtn = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/ButtonGreenB"))).GetComponent<Button>();
-				privbBtn.GetComponent<ButtonController>().setText(GameTextsAssetManager.getText("scene_title_modal_termsandpolicy_btn_privacy"));
-				privbBtn.onClick.AddListener(() => {
+				Button privacyBtn = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/ButtonGreenB"))).GetComponent<Button>();
+				privacyBtn.GetComponent<ButtonController>().setText(GameTextsAssetManager.getText("scene_title_modal_termsandpolicy_btn_privacy"));
+				privacyBtn.onClick.AddListener(() => {
 					string url = GameTextsAssetManager.getUrl("privacypolicy");
 					WebView.open(url, GameTextsAssetManager.getText("termsandpolicytitle"), targetCanvas);
 				});
-				modal.addContent(privbBtn.gameObject);
+				modal.addContent(privacyBtn.gameObject);
 			
 				// With neither "guest" nor "lanvetro" set to "yes", this button does nothing and the
 				// modal stays open.

@@ -107,9 +107,9 @@ public class TradeSceneController : SceneController
                             return;
                           },
                           (JsonDeserialization.Results results) => {
-                            if (results.core.status == 503002) {
+                            if (results.core.status == GameDefine.API_STATUS_CODE_MAINTENANCE_PC) {
                               showMaintenanceView();
-                            } else if (results.core.status == 200003) {
+                            } else if (results.core.status == GameDefine.API_STATUS_CODE_MASTER_OLD) {
                               ErrorModalManager.show(results.errors, results.core.status, null, ErrorModalManager.ErrorType.API);
                             } else {
                               showInvalidView();
@@ -640,7 +640,7 @@ public class TradeSceneController : SceneController
                         },
                         (JsonDeserialization.Results results) => {
                           // clear session
-                          if (results.core.status == 200003) {
+                          if (results.core.status == GameDefine.API_STATUS_CODE_MASTER_OLD) {
                             ErrorModalManager.show(results.errors, results.core.status, null, ErrorModalManager.ErrorType.API);
                           } else
                           {
@@ -1484,11 +1484,11 @@ public class TradeSceneController : SceneController
                           }
                         },
                         (JsonDeserialization.Results results) => {
-                          if (results.core.status == 900000) {
+                          if (results.core.status == GameDefine.ERROR_INTERNET_NOT_REACHABLE) {
                             ErrorModalManager.show(results.errors, results.core.status, delegate() {
                               this.checkExchangeValid(exhibitionId, onDone);
                             }, ErrorModalManager.ErrorType.API);
-                          } else if (results.core.status == 200003) {
+                          } else if (results.core.status == GameDefine.API_STATUS_CODE_MASTER_OLD) {
                             ErrorModalManager.show(results.errors, results.core.status, null, ErrorModalManager.ErrorType.API);
                           } else {
                             if (onDone != null)
@@ -1524,7 +1524,7 @@ public class TradeSceneController : SceneController
     ApiAccessor.request(requestUrl,
                         requestParams,
                         (JsonDeserialization.Results results) => {
-                          if (results.core.status == 200001)
+                          if (results.core.status == GameDefine.API_STATUS_CODE_SUCCESS)
                           {
                             if (results.success.messages != null && results.success.messages.Count > 0)
                             {

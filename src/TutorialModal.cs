@@ -56,7 +56,7 @@ public class TutorialModal : MonoBehaviour {
 			( results ) => {
 				// 200001 is handled as success and opens the tutorial; any other status just
 				// continues.
-				if(results.core.status == 200001) {
+				if(results.core.status == GameDefine.API_STATUS_CODE_SUCCESS) {
 					Modal modal = TutorialModal.create(canvas, category);
 					modal.onCompleteClose.Add( onDone );
 				} else {
