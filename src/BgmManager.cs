@@ -27,7 +27,7 @@ public class BgmManager : MonoBehaviour {
 		if (_bgmSource == null) {
 			_bgmSource = GameManager.gameManager.gameObject.AddComponent<AudioSource> ();
 		}
-		volume = 0.27f;
+		volume = GameDefine.DEFAULT_BGM_VOLUME;
 		_bgmSource.volume = volume;
 	}
 	

@@ -53,7 +53,7 @@ public class GreatManActionManager : MonoBehaviour
         }
 
         // Resets the shared volume to 0.55 each time init runs, overriding any earlier setVolume.
-        volume = 0.55f;
+        volume = GameDefine.DEFAULT_VOICE_VOLUME;
         _voiceSource.volume = volume;
     }
 

@@ -270,7 +270,7 @@ public class GreatManSceneController : SceneController
 						new Error(){
 							messages = new List<string>{GameTextsAssetManager.getText("偉人 " + info.id + " のLive2dの初期化に失敗しました")}
 						},
-						904002,
+						GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_GREATMAN_LIVE2D,
 						null,
 						ErrorModalManager.ErrorType.UNEXPECTED
 					);
@@ -523,13 +523,13 @@ public class GreatManSceneController : SceneController
 					delegate{
 						ErrorModalManager.show(new Error(){
 							messages = new List<string>{GameTextsAssetManager.getText("error_modal_message_savedata")}
-						}, 901001, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
+						}, GameDefine.ERROR_CODE_SAVE_DATA, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
 					}
 				);
 			}, delegate{
 					ErrorModalManager.show(new Error(){
 						messages = new List<string>{GameTextsAssetManager.getText("error_modal_message_savedata")}
-					}, 901001, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
+					}, GameDefine.ERROR_CODE_SAVE_DATA, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
 			});
 			
 		} else if (GameManager.gameManager.loginType == GameDefine.LOGIN_TYPE.LANVETRO_PC || GameManager.gameManager.loginType == GameDefine.LOGIN_TYPE.LANVETRO_NON_PC) {
@@ -575,13 +575,13 @@ public class GreatManSceneController : SceneController
 							delegate{
 							ErrorModalManager.show(new Error(){
 								messages = new List<string>{GameTextsAssetManager.getText("error_modal_message_savedata")}
-							}, 901001, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
+							}, GameDefine.ERROR_CODE_SAVE_DATA, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
 						});
 						
 					}, delegate {
 						ErrorModalManager.show(new Error(){
 							messages = new List<string>{GameTextsAssetManager.getText("error_modal_message_savedata")}
-						}, 901001, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
+						}, GameDefine.ERROR_CODE_SAVE_DATA, delegate{}, ErrorModalManager.ErrorType.UNEXPECTED);
 					});
 					
 				}, delegate(Results results) {
@@ -646,7 +646,7 @@ public class GreatManSceneController : SceneController
 
 		Image profileImage = modal.addImage (
 			ProfileImageAssetManager.getSprite (_greatManInfos [_currentShowProfileImgNo].id),
-			new Vector2 (588, 718)
+			new Vector2 (GameDefine.PROFILE_IMG_SIZE_WIDTH, GameDefine.PROFILE_IMG_SIZE_HEIGHT)
 		);
 		profileImage.raycastTarget = false;
 		modal.addButton (GameTextsAssetManager.getText ("scene_greatman_modal_profile_btn_ok"), delegate() {

@@ -89,11 +89,11 @@ public class GuildSceneController : SceneController
     {
       // Status 503002 shows the maintenance view, token errors open an error modal, and any other
       // failure shows the invalid view.
-      if (results.core.status == 503002)
+      if (results.core.status == GameDefine.API_STATUS_CODE_MAINTENANCE_PC)
       {
         changeView(ViewType.PC_MAINTENANCE);
       }
-      else if (results.core.status == 200003)//token エラー
+      else if (results.core.status == GameDefine.API_STATUS_CODE_MASTER_OLD)//token エラー
       {
         ErrorModalManager.show(results.errors, results.core.status);
       }
@@ -202,7 +202,7 @@ public class GuildSceneController : SceneController
       memberPanelTF.localScale = Vector3.one;
       sumHeight += memberPanelTF.GetComponent<LayoutElement>().preferredHeight + _memberListPanelVLG.spacing;
     }
-    _memberListPanelRT.sizeDelta = new Vector2(570.0f, sumHeight);
+    _memberListPanelRT.sizeDelta = new Vector2(GameDefine.SCROLLVIEW_CONTENT_WIDTH, sumHeight);
   }
 
   private void clearMemberList()
@@ -226,7 +226,7 @@ public class GuildSceneController : SceneController
 				};
     ApiAccessor.request("guildsupport/support", options, result =>
     {
-      if (result.core.status == 200001)
+      if (result.core.status == GameDefine.API_STATUS_CODE_SUCCESS)
       {
         // The inert filter is shown here and hidden in the modal's close callback, so it stays up
         // until OK is pressed.

@@ -95,7 +95,7 @@ public class RewardManager : MonoBehaviour {
 			if(isErrorDataLoad) {
 				Error errors = new Error();
 				errors.messages = new List<string> { GameTextsAssetManager.getText("error_modal_message_savedata") };
-				ErrorModalManager.show( errors, 901001 );
+				ErrorModalManager.show( errors, GameDefine.ERROR_CODE_SAVE_DATA );
 				yield break;
 			}
 			yield return null;
@@ -249,7 +249,7 @@ public class RewardManager : MonoBehaviour {
 			() => {
 				Error errors = new Error();
 				errors.messages = new List<string> { GameTextsAssetManager.getText("error_modal_message_savedata") };
-				ErrorModalManager.show( errors, 901001 ); 
+				ErrorModalManager.show( errors, GameDefine.ERROR_CODE_SAVE_DATA ); 
 			}
 		);
 	}

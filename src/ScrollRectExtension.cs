@@ -101,7 +101,7 @@ public class ScrollRectExtension : ScrollRect
 
                 Debug.Log("長押しアクション実行");
 
-                _pressedIcon.executeLogTapAction();
+                _pressedIcon.executeLongTapAction();
 
                 _pressedIcon.endPress();
                 _pressedIcon = null;

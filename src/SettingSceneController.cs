@@ -285,7 +285,7 @@ public class SettingSceneController : SceneController {
 
 			// Only this status counts as success; any other status in the success callback calls
 			// neither the toggle update nor onDone.
-			if (results.core.status == 200001) {
+			if (results.core.status == GameDefine.API_STATUS_CODE_SUCCESS) {
 				updatePushNotificationToggleButtons(results.success.setting);
 				
 				if(onDone != null) {

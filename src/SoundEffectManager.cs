@@ -26,7 +26,7 @@ public class SoundEffectManager : MonoBehaviour {
 		if (_seSource == null) {
 			_seSource = GameManager.gameManager.gameObject.AddComponent<AudioSource> ();
 		}
-		volume = 0.35f;
+		volume = GameDefine.DEFAULT_SE_VOLUME;
 		_seSource.volume = volume;
 	}
 	

@@ -63,7 +63,7 @@ public class StoryDetailSceneController : SceneController
     }, () => {
       JsonDeserialization.Error errors = new JsonDeserialization.Error();
       errors.messages = new List<string>() { "予期しないエラーが発生しました。" };
-      ErrorModalManager.show(errors, 904002);
+      ErrorModalManager.show(errors, GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_GREATMAN_LIVE2D);
     });
   }
 

@@ -304,7 +304,7 @@ public class StoryIcon   : Button,IPointerDownHandler ,IPointerUpHandler{
         /// <summary>
         /// Ignores the long-tap enabled flag; only a set callback is required.
         /// </summary>
-        public void executeLogTapAction() {
+        public void executeLongTapAction() {
             if (_onLongTap != null){
                 _onLongTap();
             }

@@ -116,7 +116,7 @@ public class StoryViewer : MonoBehaviour {
 			Debug.Log (">>> 初期化エラー");
 			var err = new JsonDeserialization.Error ();
 			err.messages = new List<string>{ GameTextsAssetManager.getText("error_modal_message_unexpected_with_backtotitle") };
-			ErrorModalManager.show (err, 904099, null, ErrorModalManager.ErrorType.UNEXPECTED);
+			ErrorModalManager.show (err, GameDefine.ERROR_CODE_NO_ASSET_BUNDLE_ALBERT, null, ErrorModalManager.ErrorType.UNEXPECTED);
 		}, () => {
 			Debug.Log (">>> 実行終了");
 			completePlay ();

@@ -189,7 +189,7 @@ public class TitleSceneController : SceneController
 		}, () => {
 			JsonDeserialization.Error error = new JsonDeserialization.Error();
 			error.messages = new List<string>(){ GameTextsAssetManager.getText("error_modal_message_savedata") };
-			ErrorModalManager.show(error, 901001);
+			ErrorModalManager.show(error, GameDefine.ERROR_CODE_SAVE_DATA);
 		});
 	}
 
@@ -299,7 +299,7 @@ public class TitleSceneController : SceneController
                 Destroy(lanvetroLogin.gameObject);
 				JsonDeserialization.Error error = new JsonDeserialization.Error();
 				error.messages = new List<string>(){ GameTextsAssetManager.getText("error_modal_message_unexpected_retry") };
-				ErrorModalManager.show(error, 905001);
+				ErrorModalManager.show(error, GameDefine.ERROR_CODE_LOGIN);
             	//mixi側のログインが失敗した時の処理
             });
 		}
@@ -426,7 +426,7 @@ public class TitleSceneController : SceneController
 			{
 				JsonDeserialization.Error errors = new JsonDeserialization.Error();
 				errors.messages = new List<string>(){ GameTextsAssetManager.getText("error_modal_message_unexpected_with_backtotitle") };
-				ErrorModalManager.show(errors, 999999);
+				ErrorModalManager.show(errors, GameDefine.ERROR_CODE_OTHERS);
 				yield break;
 			}
 			Loading.updateProgress(resourcesManager.progress);
@@ -479,6 +479,6 @@ public class TitleSceneController : SceneController
   {
     JsonDeserialization.Error errors = new JsonDeserialization.Error();
     errors.messages = new List<string>(){ "エラー内容" };
-    ErrorModalManager.show(errors, 900000, () => { }, ErrorModalManager.ErrorType.UNEXPECTED_WITH_RETRY);
+    ErrorModalManager.show(errors, GameDefine.ERROR_INTERNET_NOT_REACHABLE, () => { }, ErrorModalManager.ErrorType.UNEXPECTED_WITH_RETRY);
   }
 }
