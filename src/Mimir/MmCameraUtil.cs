@@ -25,14 +25,14 @@ namespace Mimir
             Color i_BGColor)
         {
             // カメラの描画比率
-            float _camlio_cam_rate = (float)i_ScreenWidth / (float)i_ScreenHeight;   // cam
+            float _camera_rate = (float)i_ScreenWidth / (float)i_ScreenHeight;
             // Compares the target aspect with the actual device screen aspect.
-            float _scrlio_cam_rate = (float)Screen.width / (float)Screen.height;     // scrnn
+            float _screen_rate = (float)Screen.width / (float)Screen.height;
 
-            io_Camera.aspect = _scrlio_cam_rate;
+            io_Camera.aspect = _screen_rate;
             
             // カメラサイズ
-            if (_camlio_cam_rate < _scrlio_cam_rate)
+            if (_camera_rate < _screen_rate)
             {
                 io_Camera.orthographicSize = (float)i_ScreenHeight * 0.5f;
             }
@@ -40,7 +40,7 @@ namespace Mimir
             {
                 // Screen narrower: width fits, so the height grows. Example: 640 wide on 0.5
                 // screen gives size 640.
-                io_Camera.orthographicSize = ((float)i_ScreenWidth / _scrlio_cam_rate) * 0.5f;
+                io_Camera.orthographicSize = ((float)i_ScreenWidth / _screen_rate) * 0.5f;
             }
 
             // rect

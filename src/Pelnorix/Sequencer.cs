@@ -1096,8 +1096,8 @@ namespace Pelnorix
 
                     long                lCount = 0;
                     long                lExecTimeMS = 0;
-                    long                lUseTimeHMax = 0;
-                    long                lUserTimeVMax = 0;
+                    long                lHMax = 0;
+                    long                lVMax = 0;
 
                     if (null != dicOption[ "count" ]) {
                         lCount = (long)dicOption[ "count" ];
@@ -1106,17 +1106,17 @@ namespace Pelnorix
                         lExecTimeMS = (long)dicOption[ "time" ];
                     }
                     if (null != dicOption[ "hmax" ]) {
-                        lUseTimeHMax = (long)dicOption[ "hmax" ];
+                        lHMax = (long)dicOption[ "hmax" ];
                     }
                     if (null != dicOption[ "vmax" ]) {
-                        lUserTimeVMax = (long)dicOption[ "vmax" ];
+                        lVMax = (long)dicOption[ "vmax" ];
                     }
 
                     pRunningWork.GetCpntQuake().Start(
                         (int)lCount,
                         lExecTimeMS,
-                        lUseTimeHMax,
-                        lUserTimeVMax
+                        lHMax,
+                        lVMax
                     );
 
                     io_EFParam.workExecRunCount = 20;
