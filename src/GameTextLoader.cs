@@ -136,10 +136,7 @@ public class GameTextsAssetManager : MonoBehaviour
         }
 
         // A missing id yields string.Empty rather than null, which callers treat as "no text".
-        string strResult = string.Empty;
-
-        strResult = textItem.text;
-        return strResult;
+        return textItem.text;
     }
 
     //引数で指定したURLを返す

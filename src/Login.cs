@@ -59,8 +59,7 @@ public class Login : MonoBehaviour {
 								GameManager.gameManager.favorite_greatman_id = user.favorite_greatman_id;
 								GameManager.gameManager.apiCode = userData.api_code;
 								GameManager.gameManager.code = userData.code;
-								var loggedIn = true;
-								if(onDone!=null){ onDone(loggedIn, loginDate);}
+								if(onDone!=null){ onDone(true, loginDate);}
 							}
 							, () => {
 								var errorResults = new JsonDeserialization.Results() ;
